@@ -299,7 +299,7 @@ namespace System.Qizx.Xdm
         /// _nextSibling is the first child. With children A, B, C, _lastChild is C and
         /// C._nextSibling is A. An empty list is the only case that yields null here.
         /// </summary>
-        internal override BasicNode GetFirstChild()
+        public override BasicNode GetFirstChild()
         {
             XdmNode last = _lastChild;
             return last == null ? null : last._nextSibling;

@@ -9,6 +9,14 @@ namespace System.Qizx.Xdm
         public abstract override string NodeKind {get;}
         public abstract override bool IsElement {get;}
         public abstract NodeSequenceBase GetChildren();
+        public override Qizx.Api.Node DocumentNode { get { return OwnerDocument; } }
+        public override Qizx.Api.Util.XQDateTimeBase ValueAsMoment { get { return ValueAsDateTime; } }
+        public override BasicNode GetFirstChild() { return null; }
+        public override Qizx.Api.Node GetParent() { return ParentNode; }
+        public override string GetNamespacePrefix(string uri) { return GetPrefixOfNamespace(uri); }
+        public override string GetNamespaceUri(string prefix) { return GetNamespaceOfPrefix(prefix); }
+        public override Qizx.Api.Node[] GetAttributes() { return Attributes; }
+        public override Qizx.Api.Node GetAttributeNode(Qizx.Api.QName name) { return GetAttributeNode((System.Xml.XmlQualifiedName)name); }
         private CoreDataModel _coreDataModel;
         internal XdmElement _parent;
         // Children sibling (null if none):

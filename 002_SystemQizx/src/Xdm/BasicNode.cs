@@ -34,18 +34,18 @@ namespace System.Qizx.Xdm
 				}
 				catch (DataModelException e)
 				{
-					throw wrapDMException(e);
+					throw WrapDMException(e);
 				}
 			}
 			
 		}
 		/// <seealso cref="Node.StringValue()">
 		/// </seealso>
-		public abstract string StringValue { get; }
+		public abstract override string StringValue { get; }
 		/// <summary>
 		/// Only a zero-length string value yields false; any other content is true.
 		/// </summary>
-		public virtual bool ValueAsBoolean
+		public override bool ValueAsBoolean
 		{
 			get
 			{
@@ -55,7 +55,7 @@ namespace System.Qizx.Xdm
 		}
 		/// <seealso cref="Node.ValueAsFloat()">
 		/// </seealso>
-		public virtual float ValueAsFloat
+		public override float ValueAsFloat
 		{
 			// These conversions parse ValueAsString, and parse errors from Conversion propagate to
 			// the caller.
@@ -68,7 +68,7 @@ namespace System.Qizx.Xdm
 		/// <seealso cref="Node.ValueAsDouble()">
 		/// </seealso>
 		/// <throws>  QueryException if there is an error in the cast </throws>
-		public virtual double ValueAsDouble
+		public override double ValueAsDouble
 		{
 			get
 			{
@@ -89,7 +89,7 @@ namespace System.Qizx.Xdm
 		/// <seealso cref="Node.ValueAsInteger()">
 		/// </seealso>
 		/// <throws>  QueryException if there is an error in the cast </throws>
-		public virtual long ValueAsInteger
+		public override long ValueAsInteger
 		{
 			get
 			{
@@ -100,7 +100,7 @@ namespace System.Qizx.Xdm
 		/// <seealso cref="Node.ValueAsDecimal()">
 		/// </seealso>
 		/// <throws>  QueryException if there is an error in the cast </throws>
-		public virtual decimal ValueAsDecimal
+		public override decimal ValueAsDecimal
 		{
 			get
 			{
@@ -111,7 +111,7 @@ namespace System.Qizx.Xdm
 		/// <summary>
 		/// Always throws at this level.
 		/// </summary>
-		public virtual QName ValueAsQName
+		public override QName ValueAsQName
 		{
 			get
 			{
@@ -153,15 +153,15 @@ namespace System.Qizx.Xdm
 		{
 			get
 			{
-				return XQDateTime.parseDateTime(ValueAsString.Trim());
+				return XQDateTime.ParseDateTime(ValueAsString.Trim());
 			}
 		}
 
 		// abstract methods being implemented in children:
-		public abstract XdmNodeType NodeType { get; }
+		public abstract override XdmNodeType NodeType { get; }
 		public abstract string BaseURI { get; }
-		public abstract QName NodeName { get; }
-		public abstract string ValueAsString { get; }
+		public abstract override QName NodeName { get; }
+		public abstract override string ValueAsString { get; }
 		public abstract Qizx.Api.Node DocumentNode { get; }
 		/// <seealso cref="Node.Duration()">
 		/// </seealso>
@@ -194,7 +194,7 @@ namespace System.Qizx.Xdm
         /// <summary>
         /// Returns the next sibling node or null if there is no more sibling.
         /// </summary>
-        public abstract BasicNode NextSibling();
+        public abstract BasicNode NextSibling { get; }
 
 		/// <summary> Gets the parent node if it is included in the supplied nodefilter.
 		/// 
@@ -325,7 +325,7 @@ namespace System.Qizx.Xdm
         /// <param name="other">the other node</param>
         /// <returns> &lt; 0 if this node is "before" (ie. starts before) the other node,
         /// 0 if they are identical &gt; 0 otherwise </returns>
-		public abstract int DocumentOrderCompareTo(Qizx.Api.Node other);
+		public abstract override int DocumentOrderCompareTo(Qizx.Api.Node other);
 		public abstract Qizx.Api.Node GetAttributeNode(QName attrName);
 		public abstract string GetNamespaceUri(string prefix);
         public abstract BasicNode GetBasicNode();
@@ -354,9 +354,9 @@ namespace System.Qizx.Xdm
 		
 		/// <seealso cref="Node.IsElement()">
 		/// </seealso>
-		public virtual bool IsElement()
+		public virtual bool IsElement
 		{
-			return NodeType == XdmNodeType.ELEMENT;
+			get { return NodeType == XdmNodeType.Element; }
 		}
 		
 		/// <seealso cref="Node.GetNode()">
@@ -383,7 +383,7 @@ namespace System.Qizx.Xdm
 		/// </returns>
 		public virtual Qizx.Api.Node GetNextSibling()
 		{
-			return NextSibling();
+			return NextSibling;
 		}
 
         /// <summary> Gets the next node in document order.
@@ -417,7 +417,7 @@ namespace System.Qizx.Xdm
             BasicNode cnode = this;
             BasicNode sibling;
             // search first sibling:
-            while ((sibling = (BasicNode)cnode.NextSibling()) == null)
+            while ((sibling = (BasicNode)cnode.NextSibling) == null)
             {
                 // if none, look further for ancestors' siblings:
                 System.Qizx.Api.Node parent = (BasicNode)cnode.GetParent();
@@ -430,9 +430,9 @@ namespace System.Qizx.Xdm
             return (sibling);
         }
 
-        public virtual bool IsNode()
+        public virtual bool IsNode
         {
-            return true;
+            get { return true; }
         }
 
         public virtual Qizx.Api.Node FirstChild
@@ -470,11 +470,11 @@ namespace System.Qizx.Xdm
                 string rep = NodeKind + "(";
                 switch ( NodeType )
                 {
-                    case XdmNodeType.ELEMENT:
+                    case XdmNodeType.Element:
                         return "Element(" + NodeName + ")";
-                    case XdmNodeType.ATTRIBUTE:
+                    case XdmNodeType.Attribute:
                         return "Attr(" + NodeName + ")= " + StringValue;
-                    case XdmNodeType.PROCESSING_INSTRUCTION:
+                    case XdmNodeType.ProcessingInstruction:
                         return "PI(" + NodeName + ")= " + StringValue + ")";
                     default:
                         return NodeKind + "(" + StringValue + ")";
@@ -493,7 +493,7 @@ namespace System.Qizx.Xdm
 		/// <summary>
 		/// Keeps the error code and wraps the original exception as the inner exception.
 		/// </summary>
-		public static EvaluationException wrapDMException(DataModelException e)
+		public static EvaluationException WrapDMException(DataModelException e)
 		{
 			return new EvaluationException(e.getErrorCode() , "data model error: " + e.Message, e);
 		}

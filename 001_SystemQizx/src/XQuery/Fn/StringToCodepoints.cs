@@ -18,7 +18,7 @@ namespace System.Qizx.XQuery.Fn
 		}
 		public class Exec : Call
 		{
-			public override XQValue eval (XQuery.Op.Focus focus, EvalContext context)
+			public override XQValue eval (Focus focus, EvalContext context)
 			{
 				context.at (this);
 				

@@ -32,7 +32,7 @@ namespace System.Qizx.XQuery.Fn
 		}
 		public class ExecEx : Call
 		{
-			public override XQValue eval (XQuery.Op.Focus focus, EvalContext context)
+			public override XQValue eval (Focus focus, EvalContext context)
 			{
 				int yy = (int) args[0].evalAsInteger (focus, context);
 				int mm = (int) args[1].evalAsInteger (focus, context);

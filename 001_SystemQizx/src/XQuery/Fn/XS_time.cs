@@ -19,7 +19,7 @@ namespace System.Qizx.XQuery.Fn
 		}
 		public class ExecM : Call
 		{
-			public override XQValue eval (XQuery.Op.Focus focus, EvalContext context)
+			public override XQValue eval (Focus focus, EvalContext context)
 			{
 				int hh = (int) args[0].evalAsInteger (focus, context);
 				int mm = (int) args[1].evalAsInteger (focus, context);

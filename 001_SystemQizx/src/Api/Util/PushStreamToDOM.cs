@@ -1,0 +1,93 @@
+using System.Xml;
+using System.Qizx.Xdm;
+
+namespace System.Qizx.Api.Util
+{
+    /// <summary>Copies a node into System.Xml DOM nodes (an XmlDocument for a document node).</summary>
+    public class PushStreamToDOM : XMLPushStreamBase
+    {
+        private XmlDocument doc;
+        private XmlNode current, result;
+
+        public PushStreamToDOM() { }
+
+        public virtual object exportNode(Node node)
+        {
+            doc = new XmlDocument();
+            current = result = null;
+            putNodeCopy(node, 0);
+            return result;
+        }
+
+        public override bool putDocumentStart()
+        {
+            if (current != null || result != null)
+                return false;
+            current = result = doc;
+            return true;
+        }
+
+        public override void putDocumentEnd()
+        {
+            current = null;
+        }
+
+        public override void putElementStart(QName name)
+        {
+            XmlElement e = doc.CreateElement(name.Prefix, name.Name, name.Namespace);
+            Add(e);
+            current = e;
+        }
+
+        public override void putElementEnd(QName name)
+        {
+            current = current.ParentNode;
+        }
+
+        public override void putAttribute(QName name, string value)
+        {
+            XmlAttribute a = doc.CreateAttribute(name.Prefix, name.Name, name.Namespace);
+            a.Value = value;
+            if (current is XmlElement)
+                ((XmlElement) current).SetAttributeNode(a);
+            else
+                Add(a);
+        }
+
+        public override void putNamespace(string prefix, string namespaceURI)
+        {
+            XmlAttribute a = string.IsNullOrEmpty(prefix) ? doc.CreateAttribute("xmlns", "http://www.w3.org/2000/xmlns/")
+                : doc.CreateAttribute("xmlns", prefix, "http://www.w3.org/2000/xmlns/");
+            a.Value = namespaceURI;
+            if (current is XmlElement)
+                ((XmlElement) current).SetAttributeNode(a);
+            else
+                Add(a);
+        }
+
+        public override void putText(string text)
+        {
+            Add(doc.CreateTextNode(text));
+        }
+
+        public override void putComment(string text)
+        {
+            Add(doc.CreateComment(text));
+        }
+
+        public override void putProcessingInstruction(string target, string value)
+        {
+            Add(doc.CreateProcessingInstruction(target, value));
+        }
+
+        private void Add(XmlNode n)
+        {
+            if (current != null)
+                current.AppendChild(n);
+            else if (result == null)
+                result = n;
+            else
+                throw new DataModelException("several top-level nodes");
+        }
+    }
+}

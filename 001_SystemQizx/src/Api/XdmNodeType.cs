@@ -1,0 +1,7 @@
+namespace System.Qizx.Api
+{
+    public enum XdmNodeType
+    {
+        Document, Element, Attribute, Namespace, Text, Comment, ProcessingInstruction
+    }
+}

@@ -1,0 +1,17 @@
+namespace System.Qizx.XQuery
+{
+    /// <summary>Static properties of a query (base URI).</summary>
+    public class BasicStaticContext
+    {
+        public BasicStaticContext() : this("")
+        {
+        }
+
+        public BasicStaticContext(string baseURI)
+        {
+            BaseURI = baseURI;
+        }
+
+        public virtual string BaseURI { get; set; }
+    }
+}
