@@ -17,7 +17,7 @@ namespace System.Qizx.Api.Util
 		
 		public virtual WordSieve copy()
 		{
-			DefaultWordSieve c = new DefaultWordSieve();
+			DefaultWordSieve c = (DefaultWordSieve) Activator.CreateInstance(GetType());
 			
 			return c;
 		}

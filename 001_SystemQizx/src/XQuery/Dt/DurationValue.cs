@@ -29,7 +29,7 @@ namespace System.Qizx.XQuery.Dt
         public override decimal ValueAsDecimal {
             get {
                 long mcsec = (long) (this.ValueAsDouble * 1000);
-                return new decimal(mcsec);
+                return new decimal(mcsec) / 1000;
             }
         }
         public override float ValueAsFloat {

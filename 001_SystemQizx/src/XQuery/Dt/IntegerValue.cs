@@ -67,8 +67,7 @@ namespace System.Qizx.XQuery.Dt
         {
             switch (that.ItemType.quickCode()) {
             case XQItemType.Q_INTEGER:
-                return BaseValue.compare((double) ValueAsInteger,
-                                    (double) that.ValueAsInteger);
+                return ValueAsInteger.CompareTo(that.ValueAsInteger);
             case XQItemType.Q_DECIMAL:
                 return new decimal(ValueAsInteger).CompareTo(that.ValueAsDecimal);
             case XQItemType.Q_ANYDOUBLE:

@@ -12,7 +12,7 @@ namespace System.Qizx.XQuery.Op
     {
         public FTNotOp(FTSelectionOp exp1, FTSelectionOp exp2) : base(exp1)
         {
-            base.addChild(exp2);
+            base.addChild(this.exp2 = exp2);
         }
 
         public FTNotOp(FTSelectionOp exp1) : base(exp1)

@@ -56,7 +56,7 @@ namespace System.Qizx.XQuery.Op
 
         public FTSelectionOp(FTSelectionOp exp)
         {
-            children = new Expression[] { exp };
+            children = new Expression[] { exp1 = exp };
         }
 
         public FTSelectionOp(Expression exp)
@@ -183,7 +183,7 @@ namespace System.Qizx.XQuery.Op
     {
         public FTAndOp(FTSelectionOp exp1, FTSelectionOp exp2) : base(exp1)
         {
-            addChild(exp2);
+            addChild(this.exp2 = exp2);
         }
         public FTAndOp(FTSelectionOp exp1) : base(exp1)
         {
