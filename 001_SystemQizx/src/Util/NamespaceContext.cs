@@ -18,11 +18,13 @@ namespace System.Qizx.Util
             mappings[prefix ?? ""] = uri;
         }
 
-        /// <summary>Returns the URI mapped to the prefix, or null.</summary>
-        public virtual string getNamespaceURI(string prefix)
+        /// <summary>Returns a prefix mapped to the URI, or null.</summary>
+        public virtual string getPrefix(string uri)
         {
-            string uri;
-            return mappings.TryGetValue(prefix ?? "", out uri) ? uri : null;
+            foreach (KeyValuePair<string, string> m in mappings)
+                if (m.Value == uri)
+                    return m.Key;
+            return null;
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Qizx.Util;
+
 namespace System.Qizx.XQuery
 {
     /// <summary>Static properties of a query (base URI).</summary>
@@ -13,5 +15,8 @@ namespace System.Qizx.XQuery
         }
 
         public virtual string BaseURI { get; set; }
+
+        /// <summary>In-scope namespace prefixes, used to print names.</summary>
+        public virtual NamespaceContext InScopeNamespaces { get; } = new NamespaceContext();
     }
 }

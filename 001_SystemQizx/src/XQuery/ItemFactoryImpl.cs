@@ -59,7 +59,7 @@ namespace System.Qizx.XQuery
             try {
                 return PullStreamConverter.buildNode(source);
             } catch (DataModelException dme) {
-                BasicNode.WrapDMException(dme);
+                throw BasicNode.WrapDMException(dme);
                 return null;
             }
         }

@@ -128,7 +128,7 @@ namespace System.Qizx.XQuery
         {
             XQItemType vtype = valueType.itemType();
             if (vtype == XQType.NONE)
-                return XQType.isOptional(valueType.Occurrence); // empty sequence accepted
+                return isOptional(); // empty sequence accepted if this type is optional
             else
                 return _itemType.accepts(vtype);
         }

@@ -49,6 +49,13 @@ namespace System.Qizx.XQuery
         public virtual int quickCode() { return code; }
         public virtual string ShortName { get { return name; } }
         public override string ToString() { return name.IndexOf('(') >= 0 ? name : "xs:" + ShortName; }
+        public override string toString(BasicStaticContext ctx)
+        {
+            string prefix = ctx == null ? null : ctx.InScopeNamespaces.getPrefix(System.Qizx.Util.NamespaceContext.XSD);
+            if (prefix == null || name.IndexOf('(') >= 0)
+                return ToString();
+            return prefix.Length == 0 ? ShortName : prefix + ":" + ShortName;
+        }
 
         public override XQItemType itemType() { return this; }
         public override Api.ItemType ItemType { get { return this; } }

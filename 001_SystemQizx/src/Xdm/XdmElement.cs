@@ -473,6 +473,8 @@ namespace System.Qizx.Xdm
                 }
                 thisChild = thisChild.NextSibling as XdmNode;
             }
+            while (thatFirst != null && (thatFirst.NodeType == XdmNodeType.Comment || thatFirst.NodeType == XdmNodeType.ProcessingInstruction))
+                thatFirst = thatFirst.NextSibling;
             return thatFirst == null;
         }
 
@@ -813,7 +815,7 @@ namespace System.Qizx.Xdm
         /// <param name="newChild">node to add</param>
         /// <param name="refChild">node already added to this node instance</param>
         /// <returns>inserted node (same as newChild)</returns>
-        public virtual XdmNode InsertAfter (XdmNode newChild, XdmNode refChild)
+        public override XdmNode InsertAfter (XdmNode newChild, XdmNode refChild)
         {
             if (refChild == null)
                 throw new ArgumentNullException ("refChild is null.");
@@ -931,13 +933,15 @@ namespace System.Qizx.Xdm
             }
             XdmNode oldPrev = oldChild.PreviousSibling as XdmNode;
 
-            newChild._nextSibling = oldChild._nextSibling;
+            newChild._nextSibling = oldChild._nextSibling == oldChild ? newChild : oldChild._nextSibling;
             newChild._parent = this;
             // oldChild is detached from this element.
             oldChild._parent = null;
 
             if (oldPrev != null)
                 oldPrev._nextSibling = newChild;
+            else
+                this._lastChild._nextSibling = newChild;
             if (this._lastChild == oldChild)
                 this._lastChild = newChild;
             return newChild;
@@ -1086,7 +1090,7 @@ namespace System.Qizx.Xdm
             // Linear scan from the first child, so cost grows with the number of siblings.
             for (XdmNode _node = _parent != null ? _parent.FirstChild : null; _node != null; _node = (XdmNode) _node.NextSibling)
             {
-                if (_node._nextSibling == this)
+                if (_node.NextSibling == this)
                     return _node;
             }
             return null;

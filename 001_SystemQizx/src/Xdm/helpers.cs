@@ -283,6 +283,12 @@ namespace System.Qizx.Xdm
             if (top != fromTop)
                 // not in the same tree
                 return Qizx.Util.Basic.Comparison.of(top.DocPosition(), fromTop.DocPosition());
+            // an attribute comes after its element and before the element's children
+            XdmNode px = NodeSequenceBase.IsAttr(this) ? _parent : this, py = NodeSequenceBase.IsAttr(fromDoc) ? fromDoc._parent : fromDoc;
+            if (px != py && (px != this || py != fromDoc))
+                return px != this && px.Contains(py) ? -1 : py != fromDoc && py.Contains(px) ? 1 : px.DocumentOrderCompareTo(py);
+            if (px == py && (px == this) != (py == fromDoc))
+                return px == this ? -1 : 1;
             
             if (order >= 0 && fromDoc.order >= 0)
                 return Qizx.Util.Basic.Comparison.of(order, fromDoc.order);
@@ -896,7 +902,7 @@ namespace System.Qizx.Xdm
         {
             get
             {
-                return StringValue;
+                return _strValue.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
             }
             
         }
@@ -994,6 +1000,13 @@ namespace System.Qizx.Xdm
         }
 
         internal string target = "";
+
+        public override System.String OuterXml { get { return "<?" + target + (_strValue.Length > 0 ? " " + _strValue : "") + "?>"; } }
+
+        public override void WriteTo(System.Xml.XmlWriter w)
+        {
+            w.WriteProcessingInstruction(target, _strValue);
+        }
 
         internal XdmProcessingInstruction(CoreDataModel enclosingInstance, System.String target, System.String value)
             : base(enclosingInstance, value)

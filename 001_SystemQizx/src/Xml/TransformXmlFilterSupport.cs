@@ -28,7 +28,7 @@ namespace System.Qizx.Xml
 				GenericResult _Res = new GenericResult(writer);
 				SaxSource src = new SaxSource(Parse(Source, (TransformXmlFilterSupport) Filter.getParent()));
 				Filter.transformer.DoTransform(src, _Res);
-				
+				writer.Position = 0;
 				return new XmlSource(writer);
 			}
 			else
@@ -40,7 +40,6 @@ namespace System.Qizx.Xml
 				SaxSource src = new SaxSource(Source);
 				Filter.transformer.DoTransform(src, _Res);
 				
-				Filter.parse(writer);
                 writer.Position = 0;
 				return  new XmlSource(writer);
 			}

@@ -109,13 +109,15 @@ namespace System.Qizx.Xdm
 			
 		}
 		/// <summary>
-		/// Always throws at this level.
+		/// A "prefix:local" value resolved through the namespaces in scope of this node.
 		/// </summary>
 		public override QName ValueAsQName
 		{
 			get
 			{
-				throw new EvaluationException("Node not convertible to QName");
+				string prefix, local;
+				Qizx.Extensions.XmlHelper.Split(ValueAsString, out prefix, out local);
+				return Xdm.IQName.GetQName(GetNamespaceOfPrefix(prefix) ?? string.Empty, local);
 			}
 			
 		}

@@ -182,7 +182,7 @@ namespace System.Qizx.XQuery.Dt
                         case XmlTypeCode.Float:
                             return new SingleFloat(node.ValueAsFloat);
                         case XmlTypeCode.Boolean:
-                            return new SingleBoolean(node.ValueAsBoolean);
+                            return new SingleBoolean(node.StringValue.Trim() == "true" || node.StringValue.Trim() == "1");
                         case XmlTypeCode.Date:
                             return new SingleMoment(XQDate.parseDate(node.StringValue.Trim()), XQType.DATE);
                         case XmlTypeCode.DateTime:

@@ -34,10 +34,10 @@ namespace System.Qizx.XQuery.Fn
                 switch (val.ItemType.quickCode()) {
                 case XQItemType.Q_DOUBLE:
                 case XQItemType.Q_ANYDOUBLE:
-                    return new SingleDouble(Math.Round(val.ValueAsDouble));
+                    return new SingleDouble(halfUp(val.ValueAsDouble));
 
                 case XQItemType.Q_FLOAT:
-                    return new SingleFloat((float) Math.Round(val.ValueAsFloat));
+                    return new SingleFloat((float) halfUp(val.ValueAsFloat));
 
                 case XQItemType.Q_DECIMAL:
                     return new SingleDecimal(
@@ -51,6 +51,13 @@ namespace System.Qizx.XQuery.Fn
                 }
                 context.badTypeForArg(val.ItemType, args[0], -1, "numeric");
                 return null;
+            }
+
+            // halves go towards positive infinity (Math.Round goes to even); keeps the sign of -0.5..-0
+            private static double halfUp(double d)
+            {
+                double r = Math.Floor(d);
+                return Math.CopySign(d - r >= 0.5 ? r + 1 : r, d);
             }
         }
     }
