@@ -136,7 +136,7 @@ namespace System.Qizx.XQuery.Op
 
 		public class ExecInt : Exec
 		{
-			public virtual void  dump(ExprDisplay d)
+			public override void Dump(ExprDisplay d)
 			{
 				d.header(this);
 				d.property("test", test.Name);
@@ -149,7 +149,7 @@ namespace System.Qizx.XQuery.Op
 				long i1 = args[0].evalAsOptInteger(focus, context);
 				long i2 = args[1].evalAsOptInteger(focus, context);
 				context.at(this);
-				return test.make(BaseValue.Compare(i1 - i2));
+				return test.make(Comparison.of(i1, i2));
 			}
 		}
 

@@ -106,8 +106,11 @@ namespace System.Qizx.XQuery.Op
             varDecl = context.defineLocalVariable(errVar,  XQType.STRING, this);
             varDecl.storageType(XQType.STRING, context);
             handler = context.staticCheck(handler, 0);
+            foreach (Catch c in catches) {
+                c.handler = c.handler == null ? handler : context.staticCheck(c.handler, 0);
+                this.type = type.unionWith(c.handler.getType(), true);
+            }
             context.popLocalVariables(letStackPtr);
-            this.type = type.unionWith(handler.getType(), true);
             return this;
         }
 
@@ -127,6 +130,9 @@ namespace System.Qizx.XQuery.Op
             {
                 CorePushBuilder builder = new CorePushBuilder("");
                 QName errCode = IQName.GetQName(e.getErrorCode());
+                Catch clause = Array.Find(catches, c => c.catches(errCode));
+                if (clause == null)
+                    throw;
                 try
                 {
                     builder.putElementStart(errCode);
@@ -137,7 +143,7 @@ namespace System.Qizx.XQuery.Op
                 {
                 }
                 context.storeLocal(this.varDecl.address, new SingleNode(builder.harvest()), false, null);
-                return this.handler.eval(focus, context);
+                return clause.handler.eval(focus, context);
             }
         }
     }
