@@ -23,7 +23,7 @@ namespace System.Qizx.XQuery.Ext
 			qfname = IQName.GetQName (EXTENSIONS_NS, "timed-exec");
             protos = new Prototype[] {
 				new Prototype (qfname,
-					XQType.NODE.star,
+					XQType.INTEGER,
 					typeof (Exec))
 					.arg ("query", XQType.STRING)
 			};

@@ -27,7 +27,7 @@ namespace System.Qizx.XQuery.Fn
 				XQItem item = args[0].evalAsOptItem (focus, context);
 				context.at (this);
 				if (item == null)
-					throw EmptyException.instance ();
+					return XQValues.Empty;
 				
 				MomentValue momentVal = (MomentValue) item;
 				int offset = momentVal.Value.TimeZone;
