@@ -212,7 +212,8 @@ namespace SystemQizx.Tests
             Assert.Equal(new[] { r, kids[0], x }, Nodes(Eval.Expr(new AncestorStep(all), new Focus(inner))));
             Assert.Equal(new[] { kids[0], inner }, Nodes(Eval.Expr(new AncestorOrSelfStep(Name("a")), new Focus(inner))));
             Assert.Equal(new[] { kids[0] }, Nodes(Eval.Expr(new AncestorStep(Name("a")), new Focus(inner))));
-            Assert.Equal("XPTY0020", Eval.Code(() => Eval.Expr(new ChildStep(Name("a")), new Focus(new SingleInteger(1)))));
+            foreach (Expression step in new Expression[] { new ChildStep(Name("a")), new AncestorStep(Name("a")), new AncestorOrSelfStep(Name("a")) })
+                Assert.Equal("XPTY0020", Eval.Code(() => Eval.Expr(step, new Focus(new SingleInteger(1)))));
             Assert.Equal("XPDY0002", Eval.Code(() => Eval.Expr(new ChildStep(Name("a")))));
             Assert.Equal("XPDY0002", Eval.Code(() => Eval.Expr(new AncestorStep(all))));
             Assert.Equal("XPDY0002", Eval.Code(() => Eval.Expr(new AncestorOrSelfStep(all), new Focus(null))));

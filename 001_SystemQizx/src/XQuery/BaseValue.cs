@@ -38,8 +38,8 @@ namespace System.Qizx.XQuery
         public virtual XQItemType ItemType { get { return itemType; } }
         public virtual ItemType ValueType { get { return ItemType; } }
         public virtual bool IsNode { get { return false; } }
-        public virtual Node GetNode() { return null; }
-        public virtual BasicNode GetBasicNode() { return null; }
+        public virtual Node GetNode() { throw new XQTypeException("XPTY0020", "not a node: " + ItemType); }
+        public virtual BasicNode GetBasicNode() { throw new XQTypeException("XPTY0020", "not a node: " + ItemType); }
 
         protected XQTypeException cannot(string what)
         {
