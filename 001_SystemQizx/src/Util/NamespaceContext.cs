@@ -8,7 +8,6 @@ namespace System.Qizx.Util
     {
         public const string XML = "http://www.w3.org/XML/1998/namespace";
         public const string XSD = "http://www.w3.org/2001/XMLSchema";
-        public const string XSI = "http://www.w3.org/2001/XMLSchema-instance";
         public const string ERR = "http://www.w3.org/2005/xqt-errors";
 
         private readonly Dictionary<string, string> mappings = new Dictionary<string, string>();

@@ -31,11 +31,5 @@ namespace System.Qizx.Util.IO
             }
             blocks[blockCount - 1][blockSizes[blockCount - 1]++] = (sbyte) b;
         }
-
-        public virtual void putBytes(sbyte[] bytes, int start, int length)
-        {
-            for (int i = 0; i < length; i++)
-                putByte(bytes[start + i]);
-        }
     }
 }

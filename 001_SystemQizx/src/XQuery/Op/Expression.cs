@@ -206,15 +206,13 @@ namespace System.Qizx.XQuery.Op
         public virtual void EvalAsEvents(XMLPushStreamBase output, Focus focus, EvalContext context)
         {
             XQValue v = eval(focus, context);
-            bool prevAtom = false;
+            output.noSpace();
             while (v.Next()) {
                 if (v.IsNode) {
                     output.putNodeCopy(v.GetNode(), 0);
-                    prevAtom = false;
-                } else {
-                    output.putText(prevAtom ? " " + v.ValueAsString : v.ValueAsString);
-                    prevAtom = true;
-                }
+                    output.noSpace();
+                } else
+                    output.putAtomText(v.ValueAsString);
             }
         }
     }
