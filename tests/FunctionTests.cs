@@ -21,21 +21,12 @@ namespace SystemQizx.Tests
         {
             return Lit.Seq(XQType.INTEGER.star, System.Array.ConvertAll(v, x => (XQItem) new SingleInteger(x)));
         }
-        // the single item of a result, checked for its type
-        static XQItem One(XQValue v, int quickCode)
-        {
-            Assert.True(v.Next());
-            XQItem i = v.Item;
-            Assert.False(v.Next());
-            Assert.Equal(quickCode, i.ItemType.quickCode());
-            return i;
-        }
         static void IsEmpty(XQValue v) { Assert.False(v.Next()); }
 
         [Fact]
         public void TrueAndNot()
         {
-            Assert.True(One(Eval.Call(new True()), XQItemType.Q_BOOLEAN).ValueAsBoolean);
+            Assert.True(Eval.One(Eval.Call(new True()), XQItemType.Q_BOOLEAN).ValueAsBoolean);
             Assert.Equal(new[] { "true" }, Eval.Strings(Eval.Call(new Not(), Empty())));
             Assert.Equal(new[] { "false" }, Eval.Strings(Eval.Call(new Not(), Lit.Int(1))));
             Assert.Equal(new[] { "true" }, Eval.Strings(Eval.Call(new Not(), Lit.Str(""))));
@@ -44,8 +35,8 @@ namespace SystemQizx.Tests
         [Fact]
         public void StringLengthOfArgumentOrFocus()
         {
-            Assert.Equal(5, One(Eval.Call(new StringLength(), Lit.Str("héllo")), XQItemType.Q_INTEGER).ValueAsInteger);
-            Assert.Equal(0, One(Eval.Call(new StringLength(), Empty()), XQItemType.Q_INTEGER).ValueAsInteger);
+            Assert.Equal(5, Eval.One(Eval.Call(new StringLength(), Lit.Str("héllo")), XQItemType.Q_INTEGER).ValueAsInteger);
+            Assert.Equal(0, Eval.One(Eval.Call(new StringLength(), Empty()), XQItemType.Q_INTEGER).ValueAsInteger);
             Assert.Equal(new[] { "3" }, Eval.Strings(Eval.Call(new StringLength(), new Focus(new SingleString("abc")))));
             Assert.Equal("XPDY0002", Eval.Code(() => Eval.Call(new StringLength())));
         }
@@ -62,17 +53,17 @@ namespace SystemQizx.Tests
         [Fact]
         public void RoundHalvesTowardsPositiveInfinity()
         {
-            Assert.Equal(3.0, One(Eval.Call(new Round(), Dbl(2.5)), XQItemType.Q_DOUBLE).ValueAsDouble);
-            Assert.Equal(-2.0, One(Eval.Call(new Round(), Dbl(-2.5)), XQItemType.Q_DOUBLE).ValueAsDouble);
-            Assert.Equal(2.0, One(Eval.Call(new Round(), Dbl(2.4e0)), XQItemType.Q_DOUBLE).ValueAsDouble);
-            Assert.Equal(0.0, One(Eval.Call(new Round(), Dbl(0.49999999999999994)), XQItemType.Q_DOUBLE).ValueAsDouble);
-            Assert.True(double.IsNegative(One(Eval.Call(new Round(), Dbl(-0.5)), XQItemType.Q_DOUBLE).ValueAsDouble));
-            Assert.Equal(4503599627370497.0, One(Eval.Call(new Round(), Dbl(4503599627370497.0)), XQItemType.Q_DOUBLE).ValueAsDouble);
-            Assert.Equal(5f, One(Eval.Call(new Round(), new Lit(new SingleFloat(4.5f), XQType.FLOAT)), XQItemType.Q_FLOAT).ValueAsFloat);
-            Assert.Equal(-4f, One(Eval.Call(new Round(), new Lit(new SingleFloat(-4.5f), XQType.FLOAT)), XQItemType.Q_FLOAT).ValueAsFloat);
-            Assert.Equal(2m, One(Eval.Call(new Round(), Dec(1.5m)), XQItemType.Q_DECIMAL).ValueAsDecimal);
-            Assert.Equal(-2m, One(Eval.Call(new Round(), Dec(-2.5m)), XQItemType.Q_DECIMAL).ValueAsDecimal);
-            Assert.Equal(7, One(Eval.Call(new Round(), Lit.Int(7)), XQItemType.Q_INTEGER).ValueAsInteger);
+            Assert.Equal(3.0, Eval.One(Eval.Call(new Round(), Dbl(2.5)), XQItemType.Q_DOUBLE).ValueAsDouble);
+            Assert.Equal(-2.0, Eval.One(Eval.Call(new Round(), Dbl(-2.5)), XQItemType.Q_DOUBLE).ValueAsDouble);
+            Assert.Equal(2.0, Eval.One(Eval.Call(new Round(), Dbl(2.4e0)), XQItemType.Q_DOUBLE).ValueAsDouble);
+            Assert.Equal(0.0, Eval.One(Eval.Call(new Round(), Dbl(0.49999999999999994)), XQItemType.Q_DOUBLE).ValueAsDouble);
+            Assert.True(double.IsNegative(Eval.One(Eval.Call(new Round(), Dbl(-0.5)), XQItemType.Q_DOUBLE).ValueAsDouble));
+            Assert.Equal(4503599627370497.0, Eval.One(Eval.Call(new Round(), Dbl(4503599627370497.0)), XQItemType.Q_DOUBLE).ValueAsDouble);
+            Assert.Equal(5f, Eval.One(Eval.Call(new Round(), new Lit(new SingleFloat(4.5f), XQType.FLOAT)), XQItemType.Q_FLOAT).ValueAsFloat);
+            Assert.Equal(-4f, Eval.One(Eval.Call(new Round(), new Lit(new SingleFloat(-4.5f), XQType.FLOAT)), XQItemType.Q_FLOAT).ValueAsFloat);
+            Assert.Equal(2m, Eval.One(Eval.Call(new Round(), Dec(1.5m)), XQItemType.Q_DECIMAL).ValueAsDecimal);
+            Assert.Equal(-2m, Eval.One(Eval.Call(new Round(), Dec(-2.5m)), XQItemType.Q_DECIMAL).ValueAsDecimal);
+            Assert.Equal(7, Eval.One(Eval.Call(new Round(), Lit.Int(7)), XQItemType.Q_INTEGER).ValueAsInteger);
             IsEmpty(Eval.Call(new Round(), Empty()));
             Assert.Equal("XPTY0004", Eval.Code(() => Eval.Call(new Round(), Lit.Str("x"))));
         }
@@ -80,12 +71,12 @@ namespace SystemQizx.Tests
         [Fact]
         public void AvgKeepsTheWidestType()
         {
-            Assert.Equal(2.5m, One(Eval.Call(new Avg(), Ints(1, 2, 3, 4)), XQItemType.Q_DECIMAL).ValueAsDecimal);
+            Assert.Equal(2.5m, Eval.One(Eval.Call(new Avg(), Ints(1, 2, 3, 4)), XQItemType.Q_DECIMAL).ValueAsDecimal);
             var mixed = Lit.Seq(XQType.ATOM.star, new SingleInteger(1), new SingleDouble(2e0));
-            Assert.Equal(1.5, One(Eval.Call(new Avg(), mixed), XQItemType.Q_DOUBLE).ValueAsDouble);
+            Assert.Equal(1.5, Eval.One(Eval.Call(new Avg(), mixed), XQItemType.Q_DOUBLE).ValueAsDouble);
             var ym = Lit.Seq(XQType.YEAR_MONTH_DURATION.star, new SingleDuration(XQDuration.parseDuration("P1Y")),
                              new SingleDuration(XQDuration.parseDuration("P2Y")));
-            Assert.Equal("P1Y6M", One(Eval.Call(new Avg(), ym), XQItemType.Q_YEARMONTHDURATION).ValueAsString);
+            Assert.Equal("P1Y6M", Eval.One(Eval.Call(new Avg(), ym), XQItemType.Q_YEARMONTHDURATION).ValueAsString);
             IsEmpty(Eval.Call(new Avg(), Empty()));
             var bad = Lit.Seq(XQType.ATOM.star, new SingleInteger(1), new SingleString("a"));
             Assert.Equal("XPTY0004", Eval.Code(() => Eval.Call(new Avg(), bad)));
@@ -94,14 +85,14 @@ namespace SystemQizx.Tests
         [Fact]
         public void MaxOfNumbersStringsAndDates()
         {
-            Assert.Equal(3, One(Eval.Call(new Max(), Ints(3, 1, 2)), XQItemType.Q_INTEGER).ValueAsInteger);
-            Assert.Equal("b", One(Eval.Call(new Max(), Strs("b", "a")), XQItemType.Q_STRING).ValueAsString);
+            Assert.Equal(3, Eval.One(Eval.Call(new Max(), Ints(3, 1, 2)), XQItemType.Q_INTEGER).ValueAsInteger);
+            Assert.Equal("b", Eval.One(Eval.Call(new Max(), Strs("b", "a")), XQItemType.Q_STRING).ValueAsString);
             var mixed = Lit.Seq(XQType.ATOM.star, new SingleInteger(1), new SingleDouble(2.5e0));
-            Assert.Equal(2.5, One(Eval.Call(new Max(), mixed), XQItemType.Q_DOUBLE).ValueAsDouble);
+            Assert.Equal(2.5, Eval.One(Eval.Call(new Max(), mixed), XQItemType.Q_DOUBLE).ValueAsDouble);
             var dates = Lit.Seq(XQType.DATE.star, new SingleMoment(XQDate.parseDate("2024-03-01"), XQType.DATE),
                                 new SingleMoment(XQDate.parseDate("2024-12-31"), XQType.DATE),
                                 new SingleMoment(XQDate.parseDate("2023-12-31"), XQType.DATE));
-            Assert.Equal("2024-12-31", One(Eval.Call(new Max(), dates), XQItemType.Q_DATE).ValueAsString);
+            Assert.Equal("2024-12-31", Eval.One(Eval.Call(new Max(), dates), XQItemType.Q_DATE).ValueAsString);
             IsEmpty(Eval.Call(new Max(), Empty()));
             var bad = Lit.Seq(XQType.ATOM.star, new SingleInteger(1), new SingleString("a"));
             Assert.Equal("XPTY0004", Eval.Code(() => Eval.Call(new Max(), bad)));

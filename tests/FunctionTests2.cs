@@ -20,14 +20,6 @@ namespace SystemQizx.Tests
         static Lit Node(object n) { return new Lit(new SingleNode((BasicNode) n), XQType.NODE); }
         static string[] S(params string[] s) { return s; }
         static string[] Call(Function f, params Expression[] args) { return Eval.Strings(Eval.Call(f, args).BornAgain()).ToArray(); }
-        static XQItem One(XQValue v, int quickCode)
-        {
-            Assert.True(v.Next());
-            XQItem i = v.Item;
-            Assert.False(v.Next());
-            Assert.Equal(quickCode, i.ItemType.quickCode());
-            return i;
-        }
         static Lit[] Ymd(int y, params Lit[] rest)
         {
             var a = new System.Collections.Generic.List<Lit> { Lit.Int(y), Lit.Int(2), Lit.Int(29), Lit.Int(13), Lit.Int(45), Dbl(30.5) };
@@ -75,7 +67,7 @@ namespace SystemQizx.Tests
         [Fact]
         public void StringToCodepointsJoinsSurrogates()
         {
-            Assert.Equal(233, One(Eval.Call(new StringToCodepoints(), Lit.Str("é")), XQItemType.Q_INTEGER).ValueAsInteger);
+            Assert.Equal(233, Eval.One(Eval.Call(new StringToCodepoints(), Lit.Str("é")), XQItemType.Q_INTEGER).ValueAsInteger);
             Assert.Equal(S("104", "233"), Call(new StringToCodepoints(), Lit.Str("hé")));
             Assert.Equal(S("97", "119070", "98"), Call(new StringToCodepoints(), Lit.Str("a\uD834\uDD1Eb")));
             Assert.Empty(Call(new StringToCodepoints(), Empty(XQType.STRING)));
@@ -99,7 +91,7 @@ namespace SystemQizx.Tests
         public void DateTimeFromStringOrParts()
         {
             Assert.Equal(S("2024-01-02T03:04:05Z"), Call(new XS_dateTime(), Lit.Str("2024-01-02T03:04:05Z")));
-            XQItem i = One(InZone(90, new XS_dateTime(), Ymd(2024)), XQItemType.Q_DATETIME);
+            XQItem i = Eval.One(InZone(90, new XS_dateTime(), Ymd(2024)), XQItemType.Q_DATETIME);
             Assert.Equal("2024-02-29T13:45:30.5+01:30", i.ValueAsString);
             Assert.Equal(S("2024-02-29T13:45:30.5-05:00"), Eval.Strings(InZone(90, new XS_dateTime(), Ymd(2024, Lit.Int(-5)))).ToArray());
             Assert.NotNull(Eval.Code(() => Eval.Call(new XS_dateTime(), Ymd(2023))));
@@ -110,7 +102,7 @@ namespace SystemQizx.Tests
         public void TimeFromStringOrParts()
         {
             Assert.Equal(S("13:05:09"), Call(new XS_time(), Lit.Str("13:05:09")));
-            Assert.Equal("13:05:09", One(Eval.Call(new XS_time(), Lit.Int(13), Lit.Int(5), Lit.Int(9)), XQItemType.Q_TIME).ValueAsString);
+            Assert.Equal("13:05:09", Eval.One(Eval.Call(new XS_time(), Lit.Int(13), Lit.Int(5), Lit.Int(9)), XQItemType.Q_TIME).ValueAsString);
             Assert.NotNull(Eval.Code(() => Eval.Call(new XS_time(), Lit.Int(25), Lit.Int(0), Lit.Int(0))));
             Assert.Equal("FORG0001", Eval.Code(() => Eval.Call(new XS_time(), Lit.Str("25:00:00"))));
         }
@@ -118,10 +110,10 @@ namespace SystemQizx.Tests
         [Fact]
         public void CastsCheckTheTargetRange()
         {
-            XQItem s = One(Eval.Call(new XS_short(), Lit.Str(" 123 ")), XQItemType.Q_INTEGER);
+            XQItem s = Eval.One(Eval.Call(new XS_short(), Lit.Str(" 123 ")), XQItemType.Q_INTEGER);
             Assert.Same(XQType.SHORT, s.ItemType);
             Assert.Equal(123, s.ValueAsInteger);
-            Assert.Same(XQType.UNSIGNED_BYTE, One(Eval.Call(new XS_unsignedByte(), Lit.Int(255)), XQItemType.Q_INTEGER).ItemType);
+            Assert.Same(XQType.UNSIGNED_BYTE, Eval.One(Eval.Call(new XS_unsignedByte(), Lit.Int(255)), XQItemType.Q_INTEGER).ItemType);
             Assert.Equal(S("-1"), Call(new XS_negativeInteger(), Lit.Int(-1)));
             Assert.Equal(S("4294967295"), Call(new XS_unsignedInt(), Lit.Str("4294967295")));
             Assert.Equal(S("2"), Call(new XS_short(), Dbl(2.9)));
@@ -130,16 +122,16 @@ namespace SystemQizx.Tests
             Assert.Equal("FORG0001", Eval.Code(() => Eval.Call(new XS_negativeInteger(), Lit.Int(0))));
             Assert.Equal("FORG0001", Eval.Code(() => Eval.Call(new XS_short(), Lit.Str("1x"))));
             Assert.Empty(Call(new XS_short(), Empty(XQType.STRING)));
-            XQItem str = One(Eval.Call(new XS_string(), Dbl(1.5)), XQItemType.Q_STRING);
+            XQItem str = Eval.One(Eval.Call(new XS_string(), Dbl(1.5)), XQItemType.Q_STRING);
             Assert.Equal("1.5", str.ValueAsString);
-            XQItem u = One(Eval.Call(new XS_untypedAtomic(), Lit.Int(7)), XQItemType.Q_UNTYPED);
+            XQItem u = Eval.One(Eval.Call(new XS_untypedAtomic(), Lit.Int(7)), XQItemType.Q_UNTYPED);
             Assert.Equal("7", u.ValueAsString);
         }
 
         [Fact]
         public void GetTimezoneOfMoments()
         {
-            XQItem z = One(Eval.Call(new GetTimezone(), Moment("2024-01-02T03:04:05+05:30", XQType.DATE_TIME)), XQItemType.Q_DAYTIMEDURATION);
+            XQItem z = Eval.One(Eval.Call(new GetTimezone(), Moment("2024-01-02T03:04:05+05:30", XQType.DATE_TIME)), XQItemType.Q_DAYTIMEDURATION);
             Assert.Equal("PT5H30M", z.ValueAsString);
             Assert.Equal(S("-PT2H"), Call(new GetTimezone(), Moment("10:00:00-02:00", XQType.TIME)));
             Assert.Empty(Call(new GetTimezone(), Empty(XQType.MOMENT)));
@@ -148,7 +140,7 @@ namespace SystemQizx.Tests
         [Fact]
         public void TimedExecReadsItsArgumentToTheEnd()
         {
-            long ms = One(Eval.Call(new XfnTimedExec(), Lit.Seq(XQType.INTEGER.star, new SingleInteger(1), new SingleInteger(2))),
+            long ms = Eval.One(Eval.Call(new XfnTimedExec(), Lit.Seq(XQType.INTEGER.star, new SingleInteger(1), new SingleInteger(2))),
                           XQItemType.Q_INTEGER).ValueAsInteger;
             Assert.True(ms >= 0);
             Expression call = new ModuleContext().staticCheck(new XfnTimedExec().newCall(new Expression[] { Lit.Int(1) }), 0);

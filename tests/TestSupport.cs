@@ -47,6 +47,16 @@ namespace SystemQizx.Tests
             return res;
         }
 
+        /// <summary>The single item of a result, checked for its type.</summary>
+        public static XQItem One(XQValue v, int quickCode)
+        {
+            Xunit.Assert.True(v.Next());
+            XQItem i = v.Item;
+            Xunit.Assert.False(v.Next());
+            Xunit.Assert.Equal(quickCode, i.ItemType.quickCode());
+            return i;
+        }
+
         public static string Code(System.Action a)
         {
             try { a(); } catch (EvaluationException e) { return e.getErrorCode(); }
