@@ -6,6 +6,5 @@ namespace System.Qizx.Api
     {
         public DataModelException(string message) : base(message) { }
         public DataModelException(string code, string message) : base(message) { errorCode = code; }
-        public DataModelException(string message, Exception cause) : base(message, cause) { }
     }
 }

@@ -8,7 +8,6 @@ namespace System.Qizx.Api
     {
         private readonly string prefix;
 
-        protected QName(string localName, string ns) : this(localName, ns, null) { }
         protected QName(string localName, string ns, string prefix) : base(localName, ns)
         {
             this.prefix = prefix ?? string.Empty;

@@ -6,7 +6,6 @@ namespace System.Qizx.Api
     {
         protected string errorCode;
 
-        public QizxException() { }
         public QizxException(string message) : base(message) { }
         public QizxException(string message, Exception cause) : base(message, cause) { }
 

@@ -10,7 +10,6 @@ namespace System.Qizx.Api
     {
         /// <summary>Advances to the next event and returns it (End when finished).</summary>
         XMLPullStreamEvent moveToNext();
-        XMLPullStreamEvent CurrentEvent { get; }
         /// <summary>Name of the current element, attribute, namespace (local name = prefix) or PI (local name = target).</summary>
         QName Name { get; }
         /// <summary>Value of the current text, comment, PI, attribute or namespace.</summary>

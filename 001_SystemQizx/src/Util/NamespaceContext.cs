@@ -7,6 +7,7 @@ namespace System.Qizx.Util
     public class NamespaceContext
     {
         public const string XML = "http://www.w3.org/XML/1998/namespace";
+        public const string XMLNS = "http://www.w3.org/2000/xmlns/";
         public const string XSD = "http://www.w3.org/2001/XMLSchema";
         public const string ERR = "http://www.w3.org/2005/xqt-errors";
 

@@ -73,12 +73,6 @@ namespace System.Qizx.XQuery
             }
         }
 
-        /// <summary>Sign of a difference: -1, 0 or 1.</summary>
-        public static int Compare(long diff)
-        {
-            return diff < 0 ? -1 : diff > 0 ? 1 : 0;
-        }
-
         public static int compare(double a, double b)
         {
             return a < b ? -1 : a > b ? 1 : a == b ? 0 : UNORDERED;

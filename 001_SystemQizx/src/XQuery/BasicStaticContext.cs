@@ -5,16 +5,7 @@ namespace System.Qizx.XQuery
     /// <summary>Static properties of a query (base URI).</summary>
     public class BasicStaticContext
     {
-        public BasicStaticContext() : this("")
-        {
-        }
-
-        public BasicStaticContext(string baseURI)
-        {
-            BaseURI = baseURI;
-        }
-
-        public virtual string BaseURI { get; set; }
+        public virtual string BaseURI { get; set; } = "";
 
         /// <summary>In-scope namespace prefixes, used to print names.</summary>
         public virtual NamespaceContext InScopeNamespaces { get; } = new NamespaceContext();

@@ -1,13 +1,11 @@
-using System.Globalization;
 using System.Qizx.Api;
 using System.Qizx.XQuery.Op;
 
 namespace System.Qizx.XQuery
 {
     /// <summary>Dynamic context of an evaluation. Every error method throws.</summary>
-    public class EvalContext : ComparisonContext
+    public class EvalContext : BasicCompContext
     {
-        private readonly int implicitTimezone;
         private Expression current;
         private XQValue[] locals = new XQValue[8];
         private UpdateList updates;
@@ -17,30 +15,16 @@ namespace System.Qizx.XQuery
         {
         }
 
-        public EvalContext(int implicitTimezoneMinutes)
+        /// <summary>Default collation: codepoint order.</summary>
+        public EvalContext(int implicitTimezoneMinutes) : base(null, implicitTimezoneMinutes)
         {
-            implicitTimezone = implicitTimezoneMinutes;
-            StaticContext = new BasicStaticContext();
         }
 
-        public virtual BasicStaticContext StaticContext { get; set; }
-
-        public virtual int ImplicitTimezone { get { return implicitTimezone; } }
+        public virtual BasicStaticContext StaticContext { get; } = new BasicStaticContext();
 
         public virtual UpdateList UpdateList
         {
             get { return updates ?? (updates = new UpdateList()); }
-        }
-
-        public virtual bool emptyGreatest()
-        {
-            return false;
-        }
-
-        /// <summary>Default collation: null means codepoint order.</summary>
-        public virtual CompareInfo getCollator()
-        {
-            return null;
         }
 
         public virtual void at(Expression expr)

@@ -26,11 +26,17 @@ namespace System.Qizx.XQuery
         public static XQValue convertToSequence(object value, SequenceType type)
         {
             XQItemType itemType = type == null ? null : type.itemType();
-            if (value == null)
-                return XQValues.Empty;
             if (value is XQValue)
                 return (XQValue) value;
-            if (value is string || value is byte[] || !(value is IEnumerable))
+            return value is byte[] ? toValue((XQItem) convertToItem(value, itemType)) : toSequence(value, itemType);
+        }
+
+        /// <summary>An enumerable (not a string) gives its non-null items, another object one item.</summary>
+        internal static XQValue toSequence(object value, XQItemType itemType)
+        {
+            if (value == null)
+                return XQValues.Empty;
+            if (value is string || !(value is IEnumerable))
                 return toValue((XQItem) convertToItem(value, itemType));
             ArraySequence seq = new ArraySequence(8, null);
             foreach (object o in (IEnumerable) value)

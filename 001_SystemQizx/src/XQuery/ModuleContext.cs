@@ -8,10 +8,6 @@ namespace System.Qizx.XQuery
     {
         private LocalVariable lastLocal;
 
-        public ModuleContext()
-        {
-        }
-
         public virtual Expression staticCheck(Expression expr, int flags)
         {
             return expr == null ? null : expr.StaticCheck(this, flags);

@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text.RegularExpressions;
@@ -150,12 +149,9 @@ namespace System.Qizx.XQuery
                         l = value.ValueAsInteger;
                     else if (sc == Q_DECIMAL)
                         l = decimal.ToInt64(decimal.Truncate(value.ValueAsDecimal));
-                    else if (sc == Q_FLOAT || sc == Q_DOUBLE) {
-                        double d = checkFinite(value.ValueAsDouble);
-                        if (!(Math.Abs(d) < 9.2233720368547758E18))
-                            throw new EvaluationException("FOCA0003", "value too large for integer: " + d);
-                        l = (long) d;
-                    } else if (sc == Q_BOOLEAN)
+                    else if (sc == Q_FLOAT || sc == Q_DOUBLE)
+                        l = SingleDouble.toInteger(value.ValueAsDouble);
+                    else if (sc == Q_BOOLEAN)
                         l = value.ValueAsBoolean ? 1 : 0;
                     else
                         break;
@@ -301,20 +297,12 @@ namespace System.Qizx.XQuery
         {
             if (isRepeatable())
                 return convertFromArray(obj);
-            return obj == null ? XQValues.Empty : JavaMapping.toValue((XQItem) JavaMapping.convertToItem(obj, this));
+            return JavaMapping.toValue((XQItem) JavaMapping.convertToItem(obj, this));
         }
 
         public virtual XQValue convertFromArray(object obj)
         {
-            if (obj == null)
-                return XQValues.Empty;
-            if (obj is string || !(obj is IEnumerable))
-                return JavaMapping.toValue((XQItem) JavaMapping.convertToItem(obj, this));
-            ArraySequence seq = new ArraySequence(8, null);
-            foreach (object o in (IEnumerable) obj)
-                if (o != null)
-                    seq.addItem((XQItem) JavaMapping.convertToItem(o, this));
-            return seq;
+            return JavaMapping.toSequence(obj, this);
         }
 
         public override object convertToObject(Expression expr, Focus focus, EvalContext context)

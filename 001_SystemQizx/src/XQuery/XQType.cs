@@ -13,7 +13,7 @@ namespace System.Qizx.XQuery
     [Serializable]
     public abstract class XQType
     {
-        internal const string XSD = "http://www.w3.org/2001/XMLSchema";
+        internal const string XSD = System.Qizx.Util.NamespaceContext.XSD;
         // must precede the type constants: their constructors register here
         private static readonly Dictionary<string, XQItemType> byName = new Dictionary<string, XQItemType>();
 

@@ -7,7 +7,6 @@ namespace System.Qizx.Xdm
         internal string _baseURI;
         internal XdmDocument _ownerDocument;
 
-        public CoreDataModel() { }
         public CoreDataModel(string baseURI) { _baseURI = baseURI; }
 
         public XdmDocument OwnerDocument { get { return _ownerDocument; } }

@@ -5,7 +5,6 @@ namespace System.Qizx.Xdm
     /// <summary>Document produced by DocumentParser (an XdmDocument).</summary>
     public class FONIDocument : XdmDocument
     {
-        public FONIDocument() { }
         public FONIDocument(string baseURI) : base(baseURI) { }
     }
 

@@ -7,10 +7,9 @@ namespace System.Qizx.Xdm
     [Serializable]
     public class IQName : QName
     {
-        internal const string XML_NS = "http://www.w3.org/XML/1998/namespace";
         private static readonly ConcurrentDictionary<(string, string), IQName> names = new ConcurrentDictionary<(string, string), IQName>();
 
-        private IQName(string namespaceURI, string localName) : base(localName, namespaceURI, namespaceURI == XML_NS ? "xml" : null) { }
+        private IQName(string namespaceURI, string localName) : base(localName, namespaceURI, namespaceURI == Util.NamespaceContext.XML ? "xml" : null) { }
 
         public static IQName GetQName(string localName)
         {

@@ -18,8 +18,6 @@ namespace System.Qizx.Xdm
             root = node;
         }
 
-        public XMLPullStreamEvent CurrentEvent { get { return ev; } }
-
         public XMLPullStreamEvent moveToNext()
         {
             switch (ev)
@@ -72,7 +70,7 @@ namespace System.Qizx.Xdm
         private static QName NameOf(Node n)
         {
             return n.NodeType == XdmNodeType.Element || n.NodeType == XdmNodeType.Attribute
-                ? XQName.Get(n.NamespaceURI, n.LocalName, n.Prefix) : n.NodeName;
+                ? XQName.Of(n) : n.NodeName;
         }
 
         public QName Name { get { return node == null || ev == XMLPullStreamEvent.End ? null : NameOf(node); } }

@@ -15,8 +15,6 @@ namespace System.Qizx.Xdm
         protected XdmNode currentNode;
         private bool started, finished;
 
-        protected NodeSequenceBase() { }
-
         protected NodeSequenceBase(XdmNode origin, NodeFilter nodeFilter)
         {
             this.origin = origin;
@@ -53,12 +51,7 @@ namespace System.Qizx.Xdm
 
         internal static XdmNode PrevSib(XdmNode n)
         {
-            if (n._parent == null || IsAttr(n))
-                return null;
-            XdmNode prev = null;
-            for (XdmNode c = (XdmNode) n._parent.GetFirstChild(); c != null && c != n; c = (XdmNode) c.NextSibling)
-                prev = c;
-            return prev;
+            return IsAttr(n) ? null : (XdmNode) n.PreviousSibling;
         }
 
         /// <summary>Next node in document order that is not inside n (null at the end of top, if given).</summary>

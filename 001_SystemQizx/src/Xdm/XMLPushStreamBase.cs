@@ -43,7 +43,7 @@ namespace System.Qizx.Xdm
                     if (started) putDocumentEnd(); else noSpace();
                     break;
                 case XdmNodeType.Element:
-                    QName name = XQName.Get(node.NamespaceURI, node.LocalName, node.Prefix);
+                    QName name = XQName.Of(node);
                     putElementStart(name);
                     XdmElement xe = node as XdmElement;
                     if (copyNsMode == 0 && xe != null)
@@ -53,12 +53,12 @@ namespace System.Qizx.Xdm
                     Node[] atts = node.Attributes;
                     if (atts != null)
                         foreach (Node a in atts)
-                            putAttribute(XQName.Get(a.NamespaceURI, a.LocalName, a.Prefix), a.StringValue);
+                            putAttribute(XQName.Of(a), a.StringValue);
                     CopyChildren(bn, copyNsMode);
                     putElementEnd(name);
                     break;
                 case XdmNodeType.Attribute:
-                    putAttribute(XQName.Get(node.NamespaceURI, node.LocalName, node.Prefix), node.StringValue);
+                    putAttribute(XQName.Of(node), node.StringValue);
                     break;
                 case XdmNodeType.Namespace:
                     putNamespace(node.LocalName, node.StringValue);

@@ -12,5 +12,11 @@ namespace System.Qizx.Xdm
         {
             return new XQName(namespaceURI, localName, prefix);
         }
+
+        /// <summary>The name of an element or attribute node, with its prefix.</summary>
+        internal static QName Of(Node n)
+        {
+            return Get(n.NamespaceURI, n.LocalName, n.Prefix);
+        }
     }
 }

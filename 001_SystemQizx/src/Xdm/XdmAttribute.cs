@@ -8,7 +8,7 @@ namespace System.Qizx.Xdm
     public class XdmAttribute : XdmText
     {
         /// <summary>xml:id</summary>
-        public static readonly QName id = IQName.GetQName(IQName.XML_NS, "id");
+        public static readonly QName id = IQName.GetQName(Util.NamespaceContext.XML, "id");
 
         internal XdmName _name;
 
@@ -44,12 +44,8 @@ namespace System.Qizx.Xdm
     [Serializable]
     public class XdmNSAttribute : XdmAttribute
     {
-        private const string XMLNS_NS = "http://www.w3.org/2000/xmlns/";
-
-        internal XdmNSAttribute(XdmName name, string uri, XdmDocument doc) : base(name, uri, doc) { }
-
         public XdmNSAttribute(XdmDocument doc, string prefix, string uri)
-            : this(doc.AddXmlName(string.Empty, prefix ?? string.Empty, string.Empty, null), uri, doc) { }
+            : base(doc.AddXmlName(string.Empty, prefix ?? string.Empty, string.Empty, null), uri, doc) { }
 
         public override string NodeKind { get { return "namespace"; } }
         public override XdmNodeType NodeType { get { return XdmNodeType.Namespace; } }
@@ -62,9 +58,9 @@ namespace System.Qizx.Xdm
             if (w.LookupPrefix(_strValue) == prefix)
                 return;
             if (prefix.Length == 0)
-                w.WriteAttributeString("xmlns", XMLNS_NS, _strValue);
+                w.WriteAttributeString("xmlns", Util.NamespaceContext.XMLNS, _strValue);
             else
-                w.WriteAttributeString("xmlns", prefix, XMLNS_NS, _strValue);
+                w.WriteAttributeString("xmlns", prefix, Util.NamespaceContext.XMLNS, _strValue);
         }
     }
 

@@ -8,7 +8,6 @@ namespace System.Qizx.Xdm
     /// <summary>Document node: owns the names, the xml:id registry and the schemas of its tree.</summary>
     public class XdmDocument : XdmElement
     {
-        private const string XMLNS_NS = "http://www.w3.org/2000/xmlns/";
         private readonly XmlNameTable nameTable = new NameTable();
         private readonly Dictionary<string, XdmName> names = new Dictionary<string, XdmName>();
         private readonly List<XdmAttribute> idAttributes = new List<XdmAttribute>();
@@ -125,7 +124,7 @@ namespace System.Qizx.Xdm
                         {
                             do
                             {
-                                if (reader.NamespaceURI == XMLNS_NS)
+                                if (reader.NamespaceURI == Util.NamespaceContext.XMLNS)
                                     b.putNamespace(reader.Prefix == "xmlns" ? reader.LocalName : string.Empty, reader.Value);
                                 else
                                     b.putAttribute(XQName.Get(reader.NamespaceURI, reader.LocalName, reader.Prefix), reader.Value);

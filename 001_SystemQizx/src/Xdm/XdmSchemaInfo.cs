@@ -6,7 +6,6 @@ namespace System.Qizx.Xdm
     [Serializable]
     public class XdmSchemaInfo : IXdmSchemaInfo
     {
-        public XdmSchemaInfo() { }
         public virtual XmlSchemaDatatype DataType { get; set; }
         public virtual XmlSchemaElement SchemaElement { get; set; }
         public virtual XmlSchemaValidity Validity { get; set; }

@@ -6,8 +6,6 @@ namespace System.Qizx.Xml
     /// <summary>Parses an XmlSource into a FONIDocument.</summary>
     public class DocumentParser
     {
-        public DocumentParser() { }
-
         public virtual object parseDocument(XmlSource source)
         {
             FONIDocument doc = new FONIDocument(source.SystemId);

@@ -8,10 +8,6 @@ namespace System.Qizx.Xml
     {
         private readonly XslCompiledTransform xslt = new XslCompiledTransform();
 
-        public TransformerSupport()
-        {
-        }
-
         public virtual void Load(BasicSource xsl)
         {
             using (XmlReader reader = xsl.CreateReader())

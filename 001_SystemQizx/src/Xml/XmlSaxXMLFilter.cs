@@ -1,4 +1,3 @@
-using System.IO;
 using System.Xml;
 
 namespace System.Qizx.Xml
@@ -10,22 +9,15 @@ namespace System.Qizx.Xml
     }
 
     /// <summary>
-    /// Filter-like document reader: parse loads the source into Document and hands it to
+    /// Filter-like document reader: parse loads the source into a document and hands it to
     /// ContentHandler (if set). The parent is the upstream reader; subclasses decide how to use it.
     /// </summary>
     public class XmlSaxXMLFilter : XmlSAXDocumentManager
     {
         private XmlSAXDocumentManager parent;
 
-        public XmlSaxXMLFilter()
-        {
-        }
-
         /// <summary>Receives each parsed document.</summary>
         public virtual Action<XmlDocument> ContentHandler { get; set; }
-
-        /// <summary>The document of the last parse.</summary>
-        public XmlDocument Document { get; private set; }
 
         public virtual XmlSAXDocumentManager getParent()
         {
@@ -35,11 +27,6 @@ namespace System.Qizx.Xml
         public virtual void setParent(XmlSAXDocumentManager parent)
         {
             this.parent = parent;
-        }
-
-        public virtual void parse(Stream stream)
-        {
-            deliver(new XmlSource(stream));
         }
 
         public virtual void parse(XmlSource source)
@@ -57,7 +44,6 @@ namespace System.Qizx.Xml
             XmlDocument doc = new XmlDocument();
             using (XmlReader reader = source.CreateReader())
                 doc.Load(reader);
-            Document = doc;
             if (ContentHandler != null)
                 ContentHandler(doc);
         }

@@ -1,5 +1,6 @@
 using System.Xml;
 using System.Qizx.Xdm;
+using System.Qizx.Util;
 
 namespace System.Qizx.Api.Util
 {
@@ -8,8 +9,6 @@ namespace System.Qizx.Api.Util
     {
         private XmlDocument doc;
         private XmlNode current, result;
-
-        public PushStreamToDOM() { }
 
         public virtual object exportNode(Node node)
         {
@@ -48,21 +47,15 @@ namespace System.Qizx.Api.Util
         {
             XmlAttribute a = doc.CreateAttribute(name.Prefix, name.Name, name.Namespace);
             a.Value = value;
-            if (current is XmlElement)
-                ((XmlElement) current).SetAttributeNode(a);
-            else
-                Add(a);
+            Add(a);
         }
 
         public override void putNamespace(string prefix, string namespaceURI)
         {
-            XmlAttribute a = string.IsNullOrEmpty(prefix) ? doc.CreateAttribute("xmlns", "http://www.w3.org/2000/xmlns/")
-                : doc.CreateAttribute("xmlns", prefix, "http://www.w3.org/2000/xmlns/");
+            XmlAttribute a = string.IsNullOrEmpty(prefix) ? doc.CreateAttribute("xmlns", NamespaceContext.XMLNS)
+                : doc.CreateAttribute("xmlns", prefix, NamespaceContext.XMLNS);
             a.Value = namespaceURI;
-            if (current is XmlElement)
-                ((XmlElement) current).SetAttributeNode(a);
-            else
-                Add(a);
+            Add(a);
         }
 
         public override void putText(string text)
@@ -82,7 +75,9 @@ namespace System.Qizx.Api.Util
 
         private void Add(XmlNode n)
         {
-            if (current != null)
+            if (n is XmlAttribute && current is XmlElement)
+                ((XmlElement) current).SetAttributeNode((XmlAttribute) n);
+            else if (current != null)
                 current.AppendChild(n);
             else if (result == null)
                 result = n;

@@ -38,14 +38,9 @@ namespace System.Qizx.Api.Util
             if (Math.Abs(this.tz) > 14 * 60) throw Invalid("timezone " + tz);
         }
 
-        public static bool IsLeapYear(int y)
+        private static int DaysInMonth(int y, int m)
         {
-            return (y % 4 == 0 && y % 100 != 0) || y % 400 == 0;
-        }
-
-        public static int DaysInMonth(int y, int m)
-        {
-            return m == 2 && IsLeapYear(y) ? 29 : MONTH_DAYS[m - 1];
+            return m == 2 && ((y % 4 == 0 && y % 100 != 0) || y % 400 == 0) ? 29 : MONTH_DAYS[m - 1];
         }
 
         protected static XQDateTimeException Invalid(string what)
@@ -77,8 +72,8 @@ namespace System.Qizx.Api.Util
             hasTz = z.Length > 0;
             if (!hasTz || z == "Z")
                 return 0;
-            int mn = int.Parse(z.Substring(1, 2), CI) * 60 + int.Parse(z.Substring(4, 2), CI);
-            if (mn > 14 * 60 || int.Parse(z.Substring(4, 2), CI) > 59)
+            int mi = int.Parse(z.Substring(4, 2), CI), mn = int.Parse(z.Substring(1, 2), CI) * 60 + mi;
+            if (mn > 14 * 60 || mi > 59)
                 throw Invalid("timezone " + z);
             return z[0] == '-' ? -mn : mn;
         }
@@ -93,7 +88,7 @@ namespace System.Qizx.Api.Util
         }
 
         /// <summary>Seconds since 1970-01-01T00:00Z; a value without timezone takes implicitTz (minutes).</summary>
-        public virtual double SecondsSinceEpoch(int implicitTz)
+        private double SecondsSinceEpoch(int implicitTz)
         {
             return DaysFromEpoch(year, month, day) * 86400.0 + hour * 3600 + minute * 60 + second
                    - (hasTz ? tz : implicitTz) * 60;

@@ -24,10 +24,6 @@ namespace System.Qizx.Queries.Iterators
         /// <summary>Extra conditions a match must meet (checkFilters); copied by copyFilters.</summary>
         protected internal List<Func<PostingIterator, bool>> filters;
 
-        protected PostingIteratorBase()
-        {
-        }
-
         public virtual int DocId { get { return curDocId; } }
         public virtual int NodeId { get { return curNodeId; } }
         public virtual int NodeEnd { get { return NodeId; } }

@@ -7,12 +7,11 @@ namespace System.Qizx.XQuery.Dt
         protected XQItem[] items;
         protected int size;
         protected int index = -1;
-        protected XQValue origin;
 
+        /// <summary>origin: the sequence the items come from (not kept).</summary>
         public ArraySequence(int initialSize, XQValue origin)
         {
             items = new XQItem[Math.Max(initialSize, 1)];
-            this.origin = origin;
         }
 
         public virtual void addItem(XQItem item)
@@ -46,7 +45,7 @@ namespace System.Qizx.XQuery.Dt
 
         public override XQValue BornAgain()
         {
-            ArraySequence seq = new ArraySequence(0, origin);
+            ArraySequence seq = new ArraySequence(0, null);
             seq.items = items;
             seq.size = size;
             return seq;

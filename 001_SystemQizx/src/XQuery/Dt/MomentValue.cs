@@ -38,9 +38,8 @@ namespace System.Qizx.XQuery.Dt
         {
             if (that.ItemType != ItemType)
                 return INCOMPARABLE;
-            int c = context == null ? Value.CompareTo(that.ValueAsMoment)
-                                    : Value.CompareTo(that.ValueAsMoment, context.ImplicitTimezone);
-            return c < 0 ? -1 : c > 0 ? 1 : 0;
+            return Math.Sign(context == null ? Value.CompareTo(that.ValueAsMoment)
+                                             : Value.CompareTo(that.ValueAsMoment, context.ImplicitTimezone));
         }
     }
 }

@@ -56,10 +56,8 @@ namespace System.Qizx.XQuery.Dt
         public override int CompareTo(XQItem that, ComparisonContext context, int flags)
         {
             int code = that.ItemType.quickCode();
-            if (code == XQItemType.Q_INTEGER || code == XQItemType.Q_DECIMAL) {
-                int c = value.CompareTo(that.ValueAsDecimal);
-                return c < 0 ? -1 : c > 0 ? 1 : 0;
-            }
+            if (code == XQItemType.Q_INTEGER || code == XQItemType.Q_DECIMAL)
+                return Math.Sign(value.CompareTo(that.ValueAsDecimal));
             return compareNumbers((double) value, that, context, flags);
         }
     }

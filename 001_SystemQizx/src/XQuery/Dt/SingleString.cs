@@ -21,10 +21,10 @@ namespace System.Qizx.XQuery.Dt
         public override string ValueAsString { get { return value; } }
         public override object Object { get { return value; } }
         public override bool ValueAsBoolean { get { return value.Length != 0; } }
-        public override long ValueAsInteger { get { return Conversion.toInteger(value.Trim()); } }
-        public override decimal ValueAsDecimal { get { return Conversion.toDecimal(value.Trim(), true); } }
-        public override double ValueAsDouble { get { return Conversion.toDouble(value.Trim()); } }
-        public override float ValueAsFloat { get { return Conversion.toFloat(value.Trim()); } }
+        public override long ValueAsInteger { get { return Conversion.toInteger(value); } }
+        public override decimal ValueAsDecimal { get { return Conversion.toDecimal(value, true); } }
+        public override double ValueAsDouble { get { return Conversion.toDouble(value); } }
+        public override float ValueAsFloat { get { return Conversion.toFloat(value); } }
         public override XQDate ValueAsDate { get { return (XQDate) parse(XQType.DATE); } }
         public override XQDateTime ValueAsDateTime { get { return (XQDateTime) parse(XQType.DATE_TIME); } }
         public override XQDateTimeBase ValueAsMoment { get { return parse(value.IndexOf('T') > 0 ? XQType.DATE_TIME : XQType.DATE); } }

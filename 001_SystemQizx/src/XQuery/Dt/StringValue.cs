@@ -8,8 +8,7 @@ namespace System.Qizx.XQuery.Dt
         /// <summary>-1/0/1; a null collator means codepoint (ordinal) order.</summary>
         public static int compare(string a, string b, CompareInfo collator)
         {
-            int c = collator == null ? string.CompareOrdinal(a, b) : collator.Compare(a, b);
-            return c < 0 ? -1 : c > 0 ? 1 : 0;
+            return Math.Sign(collator == null ? string.CompareOrdinal(a, b) : collator.Compare(a, b));
         }
     }
 }

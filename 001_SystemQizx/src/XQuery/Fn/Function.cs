@@ -34,11 +34,11 @@ namespace System.Qizx.XQuery.Fn
             public Expression[] args;
             protected internal Prototype prototype;
 
-            internal void init(Prototype proto, Expression[] arguments, XQType returnType)
+            internal void init(Prototype proto, Expression[] arguments)
             {
                 prototype = proto;
                 args = arguments;
-                type = returnType;
+                type = proto.returnType;
             }
 
             public override Expression Child(int rank)
@@ -50,8 +50,6 @@ namespace System.Qizx.XQuery.Fn
             {
                 for (int i = 0; i < args.Length; i++)
                     args[i] = context.staticCheck(args[i], 0);
-                if (prototype != null)
-                    type = prototype.returnType;
                 return this;
             }
 

@@ -15,7 +15,6 @@ namespace System.Qizx.XQuery.Fn
         public QName name;
         public XQType returnType;
         public Type execClass;
-        private readonly List<string> argNames = new List<string>();
         private readonly List<XQType> argTypes = new List<XQType>();
 
         public Prototype(QName name, XQType returnType, Type execClass)
@@ -37,21 +36,20 @@ namespace System.Qizx.XQuery.Fn
 
         public virtual Prototype arg(string name, XQType type)
         {
-            argNames.Add(name);
             argTypes.Add(type);
             return this;
         }
 
         public virtual int arity
         {
-            get { return argNames.Count; }
+            get { return argTypes.Count; }
         }
 
         /// <summary>Creates an instance of the Call class bound to the arguments.</summary>
         public virtual Function.Call newInstance(Expression[] args)
         {
             Function.Call call = (Function.Call) Activator.CreateInstance(execClass, true);
-            call.init(this, args, returnType);
+            call.init(this, args);
             return call;
         }
     }

@@ -174,11 +174,11 @@ namespace System.Qizx.XQuery.Op
             if (v.Next())
                 context.error("FORG0006", this, "effective boolean value of a sequence of several atomic items");
             switch (item.ItemType.quickCode()) {
-            case 8: // boolean
+            case XQItemType.Q_BOOLEAN:
                 return item.ValueAsBoolean;
-            case 6: // string, untypedAtomic, anyURI
-            case 7:
-            case 14:
+            case XQItemType.Q_STRING:
+            case XQItemType.Q_UNTYPED:
+            case XQItemType.Q_ANYURI:
             case XQItemType.Q_ANYDOUBLE:
                 return item.ValueAsString.Length > 0;
             case XQItemType.Q_INTEGER:

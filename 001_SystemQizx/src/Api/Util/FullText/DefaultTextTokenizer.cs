@@ -4,8 +4,5 @@ namespace System.Qizx.Api.Util.FullText
     [Serializable]
     public class DefaultTextTokenizer
     {
-        public DefaultTextTokenizer()
-        {
-        }
     }
 }
