@@ -99,6 +99,18 @@ namespace SystemQizx.Tests
         }
 
         [Fact]
+        public void UntypedAtomicIsTakenAsDouble()
+        {
+            static Lit U(params string[] s)
+            {
+                return Lit.Seq(XQType.UNTYPED_ATOMIC.star, System.Array.ConvertAll(s, x => (XQItem) new SingleString(x, XQType.UNTYPED_ATOMIC)));
+            }
+            Assert.Equal(3.0, Eval.One(Eval.Call(new Round(), U("2.5")), XQItemType.Q_DOUBLE).ValueAsDouble);
+            Assert.Equal(2.5, Eval.One(Eval.Call(new Avg(), U("1", "4")), XQItemType.Q_DOUBLE).ValueAsDouble);
+            Assert.Equal(10.0, Eval.One(Eval.Call(new Max(), U("3", "10")), XQItemType.Q_DOUBLE).ValueAsDouble);
+        }
+
+        [Fact]
         public void MaxWithCollation()
         {
             // codepoints: 'ä' (U+00E4) > 'z'; German puts 'ä' with 'a', Swedish after 'z'

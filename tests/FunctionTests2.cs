@@ -124,7 +124,7 @@ namespace SystemQizx.Tests
             Assert.Empty(Call(new XS_short(), Empty(XQType.STRING)));
             XQItem str = Eval.One(Eval.Call(new XS_string(), Dbl(1.5)), XQItemType.Q_STRING);
             Assert.Equal("1.5", str.ValueAsString);
-            XQItem u = Eval.One(Eval.Call(new XS_untypedAtomic(), Lit.Int(7)), XQItemType.Q_UNTYPED);
+            XQItem u = Eval.One(Eval.Call(new XS_untypedAtomic(), Lit.Int(7)), XQItemType.Q_ANYDOUBLE);
             Assert.Equal("7", u.ValueAsString);
         }
 

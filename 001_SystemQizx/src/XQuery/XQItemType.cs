@@ -15,7 +15,7 @@ namespace System.Qizx.XQuery
     public class XQItemType : XQType, Api.ItemType
     {
         public const int Q_INTEGER = 1, Q_DECIMAL = 2, Q_FLOAT = 3, Q_DOUBLE = 4, Q_ANYDOUBLE = 5,
-            Q_STRING = 6, Q_UNTYPED = 7, Q_BOOLEAN = 8, Q_DURATION = 9, Q_YEARMONTHDURATION = 10,
+            Q_STRING = 6, Q_BOOLEAN = 8, Q_DURATION = 9, Q_YEARMONTHDURATION = 10,
             Q_DAYTIMEDURATION = 11, Q_DATETIME = 12, Q_DATE = 13, Q_ANYURI = 14, Q_TIME = 15;
 
         private readonly string name; // xs local name, or a display form like "item()"
@@ -116,13 +116,13 @@ namespace System.Qizx.XQuery
             if (src == this)
                 return value;
             int sc = src.quickCode();
-            bool text = sc == Q_STRING || sc == Q_UNTYPED;
+            bool text = sc == Q_STRING || sc == Q_ANYDOUBLE;
             string s = text ? value.ValueAsString.Trim() : null;
             try {
                 switch (code) {
                 case Q_STRING:
                     return new SingleString(checkString(value.ValueAsString), this);
-                case Q_UNTYPED:
+                case Q_ANYDOUBLE:
                     return new SingleString(value.ValueAsString, UNTYPED_ATOMIC);
                 case Q_ANYURI:
                     if (text || sc == Q_ANYURI)
@@ -273,7 +273,7 @@ namespace System.Qizx.XQuery
             case Q_DECIMAL: return typeof(decimal);
             case Q_FLOAT: return typeof(float);
             case Q_DOUBLE: return typeof(double);
-            case Q_STRING: case Q_UNTYPED: case Q_ANYURI: return typeof(string);
+            case Q_STRING: case Q_ANYDOUBLE: case Q_ANYURI: return typeof(string);
             case Q_BOOLEAN: return typeof(bool);
             case Q_DURATION: case Q_YEARMONTHDURATION: case Q_DAYTIMEDURATION: return typeof(XQDuration);
             case Q_DATETIME: return typeof(XQDateTime);

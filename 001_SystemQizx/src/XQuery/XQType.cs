@@ -31,7 +31,7 @@ namespace System.Qizx.XQuery
 
         public static readonly XQItemType ANY_ATOMIC_TYPE = new XQItemType("anyAtomicType", ITEM, 0);
         public static readonly XQItemType ATOM = ANY_ATOMIC_TYPE;
-        public static readonly XQItemType UNTYPED_ATOMIC = new XQItemType("untypedAtomic", ATOM, XQItemType.Q_UNTYPED);
+        public static readonly XQItemType UNTYPED_ATOMIC = new XQItemType("untypedAtomic", ATOM, XQItemType.Q_ANYDOUBLE);
         public static readonly XQItemType STRING = new XQItemType("string", ATOM, XQItemType.Q_STRING);
         public static readonly XQItemType NORMALIZED_STRING = new XQItemType("normalizedString", STRING, XQItemType.Q_STRING);
         public static readonly XQItemType TOKEN = new XQItemType("token", NORMALIZED_STRING, XQItemType.Q_STRING);

@@ -47,10 +47,10 @@ namespace System.Qizx.XQuery.Dt
 
         public override int CompareTo(XQItem that, ComparisonContext context, int flags)
         {
-            int code = that.IsNode ? XQItemType.Q_UNTYPED : that.ItemType.quickCode();
-            if (code == XQItemType.Q_STRING || code == XQItemType.Q_UNTYPED || code == XQItemType.Q_ANYURI)
+            int code = that.IsNode ? XQItemType.Q_ANYDOUBLE : that.ItemType.quickCode();
+            if (code == XQItemType.Q_STRING || code == XQItemType.Q_ANYDOUBLE || code == XQItemType.Q_ANYURI)
                 return StringValue.compare(value, that.ValueAsString, context == null ? null : context.getCollator());
-            if (itemType.quickCode() == XQItemType.Q_UNTYPED && (flags & XQItemCompareType.COMPAR_VALUE) == 0)
+            if (itemType.quickCode() == XQItemType.Q_ANYDOUBLE && (flags & XQItemCompareType.COMPAR_VALUE) == 0)
                 return compareNumbers(ValueAsDouble, that, context, flags);
             return INCOMPARABLE;
         }

@@ -177,9 +177,8 @@ namespace System.Qizx.XQuery.Op
             case XQItemType.Q_BOOLEAN:
                 return item.ValueAsBoolean;
             case XQItemType.Q_STRING:
-            case XQItemType.Q_UNTYPED:
-            case XQItemType.Q_ANYURI:
             case XQItemType.Q_ANYDOUBLE:
+            case XQItemType.Q_ANYURI:
                 return item.ValueAsString.Length > 0;
             case XQItemType.Q_INTEGER:
                 return item.ValueAsInteger != 0;
