@@ -174,6 +174,11 @@ namespace SystemQizx.Tests
             Assert.Equal("xy", r.StringValue);
             ctx.UpdateList.apply();
             Assert.Equal("<r><n>new</n><b>z</b>s t</r>", d.OuterXml);
+            d = Doc("<r><a/><b/><c/></r>");
+            r = d.GetFirstChild();
+            Checked(new ReplaceExpr { where = new ChildStep(Name("a")), what = new ChildStep(Name("c")) }).eval(new Focus(r), ctx);
+            ctx.UpdateList.apply();
+            Assert.Equal("<r><c /><b /><c /></r>", d.OuterXml);
         }
 
         [Fact]

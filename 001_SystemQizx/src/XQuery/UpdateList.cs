@@ -71,9 +71,7 @@ namespace System.Qizx.XQuery
                 XdmDocument doc = parent.OwnerDocument;
                 XdmNode prev = null;
                 foreach (object o in r.content) {
-                    XdmNode n = o as XdmNode ?? doc.CreateTextNode((string) o);
-                    if (n.OwnerDocument != null && n.OwnerDocument != doc)
-                        n = doc.ImportNode(n);
+                    XdmNode n = o is XdmNode ? doc.ImportNode((XdmNode) o) : doc.CreateTextNode((string) o);
                     if (prev == null)
                         parent.ReplaceChild(n, r.target);
                     else
