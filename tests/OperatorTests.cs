@@ -106,6 +106,8 @@ namespace SystemQizx.Tests
             Assert.False(Cmp((a, b) => new ValueGeOp(a, b), Lit.Seq(XQType.INTEGER.opt), Lit.Int(1), typeof(ValueComparison.ExecInt)).Next());
             Assert.False(Cmp((a, b) => new ValueGeOp(a, b), Lit.Seq(XQType.STRING.opt), Lit.Str("a"), typeof(ValueComparison.ExecAny)).Next());
             Assert.Equal("XPTY0004", Eval.Code(() => Eval.Expr(new ValueGeOp(Lit.Str("a"), Lit.Int(1)))));
+            var hour = new Lit(SingleDuration.newDT(XQDuration.parseDuration("PT1H")), XQType.DAY_TIME_DURATION);
+            Assert.Equal("XPTY0004", Eval.Code(() => Eval.Expr(new ValueEqOp(hour, Lit.Str("PT1H")))));
         }
 
         [Fact]

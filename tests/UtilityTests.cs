@@ -197,6 +197,8 @@ namespace SystemQizx.Tests
                 new SingleDuration(new XQDuration(1, 2)), ctx, order));
             Assert.Equal(0, new SingleDuration(new XQDuration(0, 86400), XQType.DURATION).CompareTo(
                 SingleDuration.newDT(XQDuration.parseDuration("P1D")), ctx, 0));
+            Assert.Equal(BaseValue.INCOMPARABLE, ym.CompareTo(new SingleString("P1Y6M"), ctx, 0));
+            Assert.Equal(0, ym.CompareTo(new SingleString("P1Y6M", XQType.UNTYPED_ATOMIC), ctx, 0));
         }
 
         [Fact] // F9

@@ -66,7 +66,12 @@ namespace System.Qizx.XQuery.Dt
             if ((flags & XQItemCompareType.COMPAR_ORDER) != 0)
                 if (thisType != thatType || thisType == XQType.DURATION)
                     return BaseValue.INCOMPARABLE;
-            XQDuration thisValue = this.Value, thatValue = that.Duration;
+            XQDuration thisValue = this.Value, thatValue;
+            try {
+                thatValue = that.Duration;
+            } catch (XQTypeException) {
+                return BaseValue.INCOMPARABLE;
+            }
             return thisValue.compareTo(thatValue);
         }
     }

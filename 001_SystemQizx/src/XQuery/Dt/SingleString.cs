@@ -28,7 +28,10 @@ namespace System.Qizx.XQuery.Dt
         public override XQDate ValueAsDate { get { return (XQDate) parse(XQType.DATE); } }
         public override XQDateTime ValueAsDateTime { get { return (XQDateTime) parse(XQType.DATE_TIME); } }
         public override XQDateTimeBase ValueAsMoment { get { return parse(value.IndexOf('T') > 0 ? XQType.DATE_TIME : XQType.DATE); } }
-        public override XQDuration Duration { get { return XQType.DURATION.cast(this).Duration; } }
+        public override XQDuration Duration
+        {
+            get { return itemType.quickCode() == XQItemType.Q_ANYDOUBLE ? XQType.DURATION.cast(this).Duration : base.Duration; }
+        }
 
         private XQDateTimeBase parse(XQItemType type)
         {
