@@ -25,9 +25,9 @@ namespace SystemQizx.Tests
             return d;
         }
 
-        static XdmDocument OrderDoc()
+        static XdmDocument OrderDoc(string xml = Order)
         {
-            XdmDocument d = Doc(Order);
+            XdmDocument d = Doc(xml);
             d.Schemas.Add(null, Path.Combine(AppContext.BaseDirectory, "data", "order.xsd"));
             d.Schemas.Compile();
             return d;
@@ -272,6 +272,8 @@ namespace SystemQizx.Tests
             XdmElement q10 = F(o, "qty"), q9 = F(o, "qty", 1);
             Assert.True(q10.CompareTo(q9, null, 0) > 0);
             Assert.True(F(d, "a").CompareTo(c, null, 0) == 0);
+            XdmElement due = F(OrderDoc(Order.Replace("2024-01-02", "2023-12-31")), "due");
+            Assert.Equal(-1, due.CompareTo(F(OrderDoc(Order.Replace("2024-01-02", "2024-03-01")), "due"), null, 0));
         }
 
         [Fact]

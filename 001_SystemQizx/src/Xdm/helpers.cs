@@ -501,9 +501,14 @@ namespace System.Qizx.Xdm
                             return this.ValueAsDecimal.CompareTo(that.ValueAsDecimal);
 
                         case System.Xml.Schema.XmlTypeCode.DateTime:
-                        case System.Xml.Schema.XmlTypeCode.Time:
-                        case System.Xml.Schema.XmlTypeCode.Date:
                             return this.ValueAsDateTime.CompareTo(that.ValueAsDateTime);
+
+                        case System.Xml.Schema.XmlTypeCode.Time:
+                            return Qizx.Api.Util.XQTime.parseTime(this.ValueAsString.Trim()).CompareTo(
+                                Qizx.Api.Util.XQTime.parseTime(that.ValueAsString.Trim()));
+
+                        case System.Xml.Schema.XmlTypeCode.Date:
+                            return this.ValueAsDate.CompareTo(that.ValueAsDate);
 
                         case System.Xml.Schema.XmlTypeCode.Integer:
                         case System.Xml.Schema.XmlTypeCode.NonPositiveInteger:
