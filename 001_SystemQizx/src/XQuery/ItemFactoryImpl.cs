@@ -60,7 +60,6 @@ namespace System.Qizx.XQuery
                 return PullStreamConverter.buildNode(source);
             } catch (DataModelException dme) {
                 throw BasicNode.WrapDMException(dme);
-                return null;
             }
         }
         public virtual ItemSequence CreateSequence(object value, ISequenceType type)
