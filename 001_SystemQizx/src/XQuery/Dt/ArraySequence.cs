@@ -38,11 +38,6 @@ namespace System.Qizx.XQuery.Dt
             return true;
         }
 
-        public override XQItem QuickIndex(long index)
-        {
-            return index <= 0 || index > size ? null : items[index - 1];
-        }
-
         public override XQValue BornAgain()
         {
             ArraySequence seq = new ArraySequence(0, null);

@@ -10,8 +10,6 @@ namespace System.Qizx.XQuery.Dt
     {
         protected XQItem item;
 
-        public abstract override bool Next();
-
         public override XQItem Item { get { return item; } }
         public override XQItemType ItemType { get { return item.ItemType; } }
         public override ItemType ValueType { get { return item.ValueType; } }

@@ -70,20 +70,9 @@ namespace System.Qizx.XQuery.Dt
                 return ValueAsInteger.CompareTo(that.ValueAsInteger);
             case XQItemType.Q_DECIMAL:
                 return new decimal(ValueAsInteger).CompareTo(that.ValueAsDecimal);
-            case XQItemType.Q_ANYDOUBLE:
-                if ((flags & XQItemCompareType.COMPAR_VALUE) != 0)
-                    return BaseValue.INCOMPARABLE;
-                break;
-            case XQItemType.Q_FLOAT:
-            case XQItemType.Q_DOUBLE:
-                break;
             default:
-                return BaseValue.INCOMPARABLE;
+                return compareNumbers(ValueAsDouble, that, context, flags);
             }
-            if (context == null || (flags & XQItemCompareType.COMPAR_VALUE) != 0)
-                return BaseValue.compare(ValueAsDouble, that.ValueAsDouble);
-            return BaseValue.compare(ValueAsDouble, that.ValueAsDouble,
-                    context.emptyGreatest());
         }
     }
 }

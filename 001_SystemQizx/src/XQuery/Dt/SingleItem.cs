@@ -6,23 +6,9 @@ namespace System.Qizx.XQuery.Dt
     [Serializable]
     public class SingleItem : GenericValue
     {
-        private bool started;
-
         public SingleItem(XQItem item)
         {
             this.item = item;
-        }
-
-        public override bool Next()
-        {
-            if (started)
-                return false;
-            return started = true;
-        }
-
-        public override XQValue BornAgain()
-        {
-            return new SingleItem(item);
         }
     }
 
@@ -32,11 +18,6 @@ namespace System.Qizx.XQuery.Dt
     {
         public SingleNode(BasicNode node) : base(node)
         {
-        }
-
-        public override XQValue BornAgain()
-        {
-            return new SingleNode((BasicNode) item);
         }
     }
 }

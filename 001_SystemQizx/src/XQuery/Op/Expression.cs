@@ -175,19 +175,14 @@ namespace System.Qizx.XQuery.Op
                 context.error("FORG0006", this, "effective boolean value of a sequence of several atomic items");
             switch (item.ItemType.quickCode()) {
             case XQItemType.Q_BOOLEAN:
-                return item.ValueAsBoolean;
             case XQItemType.Q_STRING:
             case XQItemType.Q_ANYDOUBLE:
             case XQItemType.Q_ANYURI:
-                return item.ValueAsString.Length > 0;
             case XQItemType.Q_INTEGER:
-                return item.ValueAsInteger != 0;
             case XQItemType.Q_DECIMAL:
-                return item.ValueAsDecimal != 0;
             case XQItemType.Q_FLOAT:
             case XQItemType.Q_DOUBLE:
-                double d = item.ValueAsDouble;
-                return d != 0 && !double.IsNaN(d);
+                return item.ValueAsBoolean;
             }
             context.error("FORG0006", this, "no effective boolean value for type " + item.ItemType);
             return false;
