@@ -10,7 +10,7 @@ namespace System.Qizx.XQuery
     public static class JavaMapping
     {
         /// <summary>Converts an object to an item: inferred from the object if type is null, else converted to type.</summary>
-        public static Item convertToItem(object value, XQItemType type)
+        public static XQItem convertToItem(object value, XQItemType type)
         {
             if (value == null)
                 return null;
@@ -28,7 +28,7 @@ namespace System.Qizx.XQuery
             XQItemType itemType = type == null ? null : type.itemType();
             if (value is XQValue)
                 return (XQValue) value;
-            return value is byte[] ? toValue((XQItem) convertToItem(value, itemType)) : toSequence(value, itemType);
+            return value is byte[] ? toValue(convertToItem(value, itemType)) : toSequence(value, itemType);
         }
 
         /// <summary>An enumerable (not a string) gives its non-null items, another object one item.</summary>
@@ -37,11 +37,11 @@ namespace System.Qizx.XQuery
             if (value == null)
                 return XQValues.Empty;
             if (value is string || !(value is IEnumerable))
-                return toValue((XQItem) convertToItem(value, itemType));
+                return toValue(convertToItem(value, itemType));
             ArraySequence seq = new ArraySequence(8, null);
             foreach (object o in (IEnumerable) value)
                 if (o != null)
-                    seq.addItem((XQItem) convertToItem(o, itemType));
+                    seq.addItem(convertToItem(o, itemType));
             return seq;
         }
 

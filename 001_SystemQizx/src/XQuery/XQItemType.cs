@@ -297,7 +297,7 @@ namespace System.Qizx.XQuery
         {
             if (isRepeatable())
                 return convertFromArray(obj);
-            return JavaMapping.toValue((XQItem) JavaMapping.convertToItem(obj, this));
+            return JavaMapping.toValue(JavaMapping.convertToItem(obj, this));
         }
 
         public virtual XQValue convertFromArray(object obj)

@@ -102,21 +102,18 @@ namespace System.Qizx.XQuery
         public static bool isRepeatable(int occ) { return occ == 2 || occ == 3; }
 
         public abstract XQItemType itemType();
-        public virtual Api.ItemType ItemType { get { return itemType(); } }
-        public virtual int Occurrence { get { return 1; } }
+        public abstract Api.ItemType ItemType { get; }
+        public abstract int Occurrence { get; }
         public virtual bool isOptional() { return isOptional(Occurrence); }
         public virtual bool isRepeatable() { return isRepeatable(Occurrence); }
 
-        public virtual bool accepts(XQType valueType) { return itemType().accepts(valueType); }
-        public virtual bool acceptsItem(XQItem item) { return itemType().acceptsItem(item); }
-        public virtual Api.ItemType GetSuperType() { return itemType().GetSuperType(); }
-        public virtual bool IsSubTypeOf(Api.ItemType type) { return itemType().IsSubTypeOf(type); }
-        public virtual XQValue convertFromObject(object obj) { return itemType().convertFromObject(obj); }
-        public virtual object convertToObject(Expression expr, Focus focus, EvalContext context)
-        {
-            return itemType().convertToObject(expr, focus, context);
-        }
-        public virtual string toString(BasicStaticContext ctx) { return ToString(); }
+        public abstract bool accepts(XQType valueType);
+        public abstract bool acceptsItem(XQItem item);
+        public abstract Api.ItemType GetSuperType();
+        public abstract bool IsSubTypeOf(Api.ItemType type);
+        public abstract XQValue convertFromObject(object obj);
+        public abstract object convertToObject(Expression expr, Focus focus, EvalContext context);
+        public abstract string toString(BasicStaticContext ctx);
 
         /// <summary>
         /// Type of a value that is this or the other (alternative = true), or of both concatenated.

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Qizx.Api;
 using System.Qizx.Xdm;
 using System.Qizx.XQuery.Op;
@@ -10,12 +9,11 @@ namespace System.Qizx.XQuery.Fn
     public class Prototype
     {
         private const string FN_NS = "http://www.w3.org/2005/xpath-functions";
-        private const string XS_NS = "http://www.w3.org/2001/XMLSchema";
 
         public QName name;
         public XQType returnType;
         public Type execClass;
-        private readonly List<XQType> argTypes = new List<XQType>();
+        private int argCount;
 
         public Prototype(QName name, XQType returnType, Type execClass)
         {
@@ -31,18 +29,18 @@ namespace System.Qizx.XQuery.Fn
 
         public static Prototype xs(string name, XQType returnType, Type execClass)
         {
-            return new Prototype(IQName.GetQName(XS_NS, name), returnType, execClass);
+            return new Prototype(IQName.GetQName(XQType.XSD, name), returnType, execClass);
         }
 
         public virtual Prototype arg(string name, XQType type)
         {
-            argTypes.Add(type);
+            argCount++;
             return this;
         }
 
         public virtual int arity
         {
-            get { return argTypes.Count; }
+            get { return argCount; }
         }
 
         /// <summary>Creates an instance of the Call class bound to the arguments.</summary>
