@@ -36,7 +36,6 @@ namespace System.Qizx.Xdm
 
         public override bool putDocumentStart()
         {
-            spaceNeeded = false;
             if (current != null || root != null)
                 return false;
             root = current = Doc;
@@ -45,20 +44,18 @@ namespace System.Qizx.Xdm
 
         public override void putDocumentEnd()
         {
-            spaceNeeded = false;
             current = null;
         }
 
         public override void putElementStart(QName name)
         {
-            XdmElement e = new XdmElement(Doc.AddXmlName(name.Prefix, name.Name, name.Namespace, null), false, Doc);
+            XdmElement e = Doc.CreateElement(name.Prefix, name.Name, name.Namespace);
             Attach(e);
             current = e;
         }
 
         public override void putElementEnd(QName name)
         {
-            spaceNeeded = false;
             if (current == null || current.NodeType != XdmNodeType.Element)
                 throw new DataModelException("unbalanced element end");
             current = current._parent;
@@ -110,7 +107,6 @@ namespace System.Qizx.Xdm
 
         private void Attach(XdmNode node)
         {
-            spaceNeeded = false;
             if (current != null)
                 current.AppendChild(node);
             else if (root == null)

@@ -13,7 +13,7 @@ namespace System.Qizx.Xdm
         protected XdmNode origin;
         protected NodeFilter nodeFilter;
         protected XdmNode currentNode;
-        private bool started, finished;
+        private bool finished;
 
         protected NodeSequenceBase(XdmNode origin, NodeFilter nodeFilter)
         {
@@ -29,8 +29,7 @@ namespace System.Qizx.Xdm
                 return false;
             do
             {
-                currentNode = Step(started ? currentNode : null);
-                started = true;
+                currentNode = Step(currentNode);
             } while (currentNode != null && nodeFilter != null && !nodeFilter.Accepts(currentNode.NodeType, currentNode.NodeName));
             item = currentNode;
             finished = currentNode == null;

@@ -39,10 +39,6 @@ namespace System.Qizx.Xml
         public BasicSource(string path) : base(path)
         {
         }
-
-        public BasicSource(Stream stream) : base(stream)
-        {
-        }
     }
 
     /// <summary>Transformation input wrapping an XmlSource.</summary>
