@@ -222,7 +222,7 @@ namespace System.Qizx.XQuery
                     if (acceptsItem(value))
                         return value;
                     if (this == BASE64_BINARY && text)
-                        return new SingleBinary(Convert.FromBase64String(s), BASE64_BINARY);
+                        return new SingleBinary(Util.Binary.parseBase64Binary(s), BASE64_BINARY);
                     break;
                 }
             } catch (XQDateTimeException e) {

@@ -104,8 +104,7 @@ namespace System.Qizx.Queries.Iterators
             if (!basicSkipToNode(nodeId, limit) || curNodeId >= limit)
                 return false;
             while (!checkFilters())
-                if (curNodeId >= PostingIterator_Fields.MAX_NODEID
-                    || !basicSkipToNode(curNodeId + 1, limit) || curNodeId >= limit)
+                if (!basicSkipToNode(curNodeId + 1, limit) || curNodeId >= limit)
                     return false;
             return true;
         }
