@@ -183,6 +183,9 @@ namespace SystemQizx.Tests
             Assert.Equal("http://x.org/d/", n.BaseURI);
             Assert.Equal("http://x.org/doc.xml", n.DocumentURI);
             Assert.Null(n.FirstChild.BaseURI);
+            XdmElement lone = Doc("<r/>").CreateElement("", "lone", "");
+            lone.SetAttribute("base", System.Qizx.Util.NamespaceContext.XML, "sub/");
+            Assert.Equal("sub/", lone.BaseURI);
             Assert.Contains("element", n.ToString());
             Assert.Contains("n", n.ToString());
         }
@@ -209,6 +212,12 @@ namespace SystemQizx.Tests
             XQItem flag = Atomizer.ToSingleAtom((Node) F(d, "flag"));
             Assert.Same(XQType.BOOLEAN, flag.ItemType);
             Assert.False(flag.ValueAsBoolean);
+            XQItem hex = Atomizer.ToSingleAtom((Node) OrderDoc("<hex>0FA1</hex>").FirstChild);
+            Assert.Same(XQType.HEX_BINARY, hex.ItemType);
+            Assert.Equal("0FA1", hex.ValueAsString);
+            XQItem day = Atomizer.ToSingleAtom((Node) OrderDoc("<day>---15</day>").FirstChild);
+            Assert.Same(XQType.G_DAY, day.ItemType);
+            Assert.Equal("---15", day.ValueAsString);
             Atomizer seq = new Atomizer(new SSequence(qty));
             Assert.True(seq.Next());
             Assert.Same(XQType.INT, seq.ItemType);
@@ -240,12 +249,18 @@ namespace SystemQizx.Tests
             Assert.Equal("price", price.Key.Name);
             Assert.Equal(XmlTypeCode.Decimal, price.Value.TypeCode);
             Assert.Equal(XmlTypeCode.Decimal, ss.GetAttributeDataType(price.Key).TypeCode);
+            Assert.Equal(XmlTypeCode.Int, ss.GetAttributeDataType((BasicNode) OrderDoc("<g k='1'/>").FirstChild.Attributes[0]).Value.TypeCode);
             XQItem x = Atomizer.ToSingleAtom(xd.SelectSingleNode("//qty"), XmlTypeCode.Int);
             Assert.Same(XQType.INT, x.ItemType);
             Assert.Equal(10, x.ValueAsInteger);
             Assert.Same(XQType.DATE, Atomizer.ToSingleAtom(xd.SelectSingleNode("//due"), XmlTypeCode.Date).ItemType);
             Assert.Equal("urn:p", Atomizer.ToSingleAtom(xd.SelectSingleNode("//code"), XmlTypeCode.QName).ValueAsQName.Namespace);
             Assert.Equal(2.5m, Atomizer.ToSingleAtom(xd.SelectSingleNode("//line/@price"), XmlTypeCode.Decimal).ValueAsDecimal);
+            xd.LoadXml("<r><h>0FA1</h><m>--02-29Z</m></r>");
+            Assert.Same(XQType.HEX_BINARY, Atomizer.ToSingleAtom(xd.SelectSingleNode("//h"), XmlTypeCode.HexBinary).ItemType);
+            XQItem md = Atomizer.ToSingleAtom(xd.SelectSingleNode("//m"), XmlTypeCode.GMonthDay);
+            Assert.Same(XQType.G_MONTH_DAY, md.ItemType);
+            Assert.Equal("--02-29Z", md.ValueAsString);
         }
 
         [Fact]

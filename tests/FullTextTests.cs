@@ -27,7 +27,7 @@ namespace SystemQizx.Tests
             }
         }
 
-        static readonly string[] Docs = { "a b", "b x a", "x a", "a x x x b", "b a b", "c a b x", "a b x a b" };
+        static readonly string[] Docs = { "a b", "b x a", "x a", "a x x x b", "b a b", "c a b x", "a b x a b", "a a x a a" };
 
         // positions of one word in each document of Docs
         class Leaf : PostingIteratorBase
@@ -159,6 +159,7 @@ namespace SystemQizx.Tests
             Assert.Equal("0:0-1 4:1-2 5:1-2 6:0-1 6:3-4", Run(new PhraseIterator(L("a b"), false)));
             Assert.Equal("1:0-2 6:1-3", Run(new PhraseIterator(L("b x a"), true)));
             Assert.Equal("", Run(new PhraseIterator(L("b a x"), false)));
+            Assert.Equal("7:0-1 7:3-4", Run(new PhraseIterator(L("a a"), true)));
         }
 
         [Fact]

@@ -45,6 +45,7 @@ namespace SystemQizx.Tests
         public void NormalizeSpaceOfArgumentOrFocus()
         {
             Assert.Equal(new[] { "a b" }, Eval.Strings(Eval.Call(new NormalizeSpace(), Lit.Str("  a \n  b  "))));
+            Assert.Equal(new[] { "a\u00A0b" }, Eval.Strings(Eval.Call(new NormalizeSpace(), Lit.Str("a\u00A0b "))));
             Assert.Equal(new[] { "" }, Eval.Strings(Eval.Call(new NormalizeSpace(), Empty())));
             Assert.Equal(new[] { "x y" }, Eval.Strings(Eval.Call(new NormalizeSpace(), new Focus(new SingleString("\tx  y ")))));
             Assert.Equal("XPDY0002", Eval.Code(() => Eval.Call(new NormalizeSpace())));
@@ -77,6 +78,9 @@ namespace SystemQizx.Tests
             var ym = Lit.Seq(XQType.YEAR_MONTH_DURATION.star, new SingleDuration(XQDuration.parseDuration("P1Y")),
                              new SingleDuration(XQDuration.parseDuration("P2Y")));
             Assert.Equal("P1Y6M", Eval.One(Eval.Call(new Avg(), ym), XQItemType.Q_YEARMONTHDURATION).ValueAsString);
+            ym = Lit.Seq(XQType.YEAR_MONTH_DURATION.star, new SingleDuration(XQDuration.parseDuration("P1M")),
+                         new SingleDuration(XQDuration.parseDuration("P4M")));
+            Assert.Equal("P3M", Eval.One(Eval.Call(new Avg(), ym), XQItemType.Q_YEARMONTHDURATION).ValueAsString);
             IsEmpty(Eval.Call(new Avg(), Empty()));
             var bad = Lit.Seq(XQType.ATOM.star, new SingleInteger(1), new SingleString("a"));
             Assert.Equal("XPTY0004", Eval.Code(() => Eval.Call(new Avg(), bad)));

@@ -63,6 +63,7 @@ namespace SystemQizx.Tests
             Assert.Equal(XQType.DOUBLE, i.ItemType);
             Assert.Equal(3.0, i.ValueAsDouble);
             Assert.Equal("P2Y", One(new MulOp(Dur("P1Y"), Lit.Int(2))).ValueAsString);
+            Assert.Equal("P3M", One(new MulOp(Dur("P1M"), Dbl(2.5))).ValueAsString);
             Assert.Equal("PT1H30M", One(new MulOp(Dur("PT1H"), new Lit(new SingleDecimal(1.5m), XQType.DECIMAL))).ValueAsString);
             Assert.Equal("PT2H", One(new MulOp(Lit.Int(2), Dur("PT1H"))).ValueAsString);
             Assert.False(Eval.Expr(new MulOp(Lit.Seq(XQType.INTEGER.opt), Lit.Int(2))).Next());

@@ -72,6 +72,7 @@ namespace System.Qizx.XQuery
             { members = new[] { DATE_TIME, DATE, TIME, G_YEAR, G_YEAR_MONTH, G_MONTH, G_MONTH_DAY, G_DAY } };
         public static readonly XQItemType ANYURI = new XQItemType("anyURI", ATOM, XQItemType.Q_ANYURI);
         public static readonly XQItemType BASE64_BINARY = new XQItemType("base64Binary", ATOM, 0);
+        public static readonly XQItemType HEX_BINARY = new XQItemType("hexBinary", ATOM, 0);
         public static readonly XQItemType QNAME = new XQItemType("QName", ATOM, 0);
 
         private static QName untypedAtomicName;

@@ -586,7 +586,7 @@ namespace System.Qizx.Xdm
         {
             for (XdmNode at = _attributes; at != null; at = at._nextSibling) 
             {
-                if (name.Equals (at.Name)) 
+                if (name.Equals (at.NodeName)) 
                 {
                     XdmAttribute att = at as XdmAttribute;
                     if (att != null)
@@ -1113,7 +1113,8 @@ namespace System.Qizx.Xdm
                 // ATTRIBUTE HANDLING:
                 for (XdmAttribute at = _attributes; at != null; at = (XdmAttribute)at._nextSibling)
                 {
-                    at.WriteTo (w);
+                    if (at.NodeType == XdmNodeType.Attribute)
+                        at.WriteTo (w);
                 }
             }
             // CONTENT HANDLING:

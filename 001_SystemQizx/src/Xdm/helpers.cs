@@ -228,7 +228,7 @@ namespace System.Qizx.Xdm
             if (!string.IsNullOrEmpty(_coreDataModel._baseURI))
                 return _coreDataModel._baseURI;
             
-            XdmDocument doc = node.OwnerDocument;
+            XdmDocument doc = OwnerDocument;
             if (doc != null && node != doc)
             {
                 string id = doc.BaseURI;

@@ -49,9 +49,9 @@ namespace System.Qizx.Util.Basic
 			double gdone = done * this.share;
 			for (TaskProgress p = this.parent; p != null; p = p.parent)
 			{
-				gdone *= p.share;
 				if (p.handler != null)
 					p.handler.progressDone(gdone + p.done);
+				gdone *= p.share;
 			}
 			return gdone;
 		}

@@ -92,15 +92,15 @@ namespace System.Qizx.XQuery.Dt
 			    case XmlTypeCode.Duration:
 			        return new SingleDuration(XQDuration.parseDuration(val));
 			    case XmlTypeCode.GDay:
-                    return new SingleDuration(XQDuration.parseDuration(val), XQType.G_DAY);
+                    return new SingleMoment(XQGregorian.parse(val.Trim(), "gDay"), XQType.G_DAY);
 			    case XmlTypeCode.GMonth:
-                    return new SingleDuration(XQDuration.parseDuration(val), XQType.G_MONTH);
+                    return new SingleMoment(XQGregorian.parse(val.Trim(), "gMonth"), XQType.G_MONTH);
 			    case XmlTypeCode.GMonthDay:
-                    return new SingleDuration(XQDuration.parseDuration(val), XQType.G_MONTH_DAY);
+                    return new SingleMoment(XQGregorian.parse(val.Trim(), "gMonthDay"), XQType.G_MONTH_DAY);
 			    case XmlTypeCode.GYear:
-                    return new SingleDuration(XQDuration.parseDuration(val), XQType.G_YEAR);
+                    return new SingleMoment(XQGregorian.parse(val.Trim(), "gYear"), XQType.G_YEAR);
 			    case XmlTypeCode.GYearMonth:
-                    return new SingleDuration(XQDuration.parseDuration(val), XQType.G_YEAR_MONTH);
+                    return new SingleMoment(XQGregorian.parse(val.Trim(), "gYearMonth"), XQType.G_YEAR_MONTH);
 			    case XmlTypeCode.DayTimeDuration:
                     return new SingleDuration(XQDuration.parseDuration(val), XQType.DAY_TIME_DURATION);
 			    case XmlTypeCode.YearMonthDuration:
@@ -110,7 +110,7 @@ namespace System.Qizx.XQuery.Dt
 			    case XmlTypeCode.Base64Binary:
 			        return new SingleBinary(Util.Binary.parseBase64Binary(val), XQType.BASE64_BINARY);
 			    case XmlTypeCode.HexBinary:
-			        return new SingleBinary(Util.Binary.parseHexBinary(val), XQType.BASE64_BINARY);
+			        return new SingleBinary(Util.Binary.parseHexBinary(val), XQType.HEX_BINARY);
 			    case XmlTypeCode.Language:
 			        return new SingleString(val, XQType.LANGUAGE);
 			    case XmlTypeCode.NCName:
@@ -133,8 +133,8 @@ namespace System.Qizx.XQuery.Dt
 			        return new SingleString(val, XQType.NORMALIZED_STRING);
 			    }
 			}
-			catch (DataModelException) {
-				// type failure: then, untyped value-string
+			catch (Exception e) when (e is DataModelException || e is OverflowException) {
+				// type failure, or an integer beyond the long range: then, untyped value-string
 				// i.e. do nothing
 			}
 	        return new SingleString(val, XQType.STRING);
@@ -192,15 +192,15 @@ namespace System.Qizx.XQuery.Dt
                         case XmlTypeCode.Duration:
                             return new SingleDuration(XQDuration.parseDuration(node.StringValue));
                         case XmlTypeCode.GDay:
-                            return new SingleDuration(XQDuration.parseDuration(node.StringValue), XQType.G_DAY);
+                            return new SingleMoment(XQGregorian.parse(node.StringValue.Trim(), "gDay"), XQType.G_DAY);
                         case XmlTypeCode.GMonth:
-                            return new SingleDuration(XQDuration.parseDuration(node.StringValue), XQType.G_MONTH);
+                            return new SingleMoment(XQGregorian.parse(node.StringValue.Trim(), "gMonth"), XQType.G_MONTH);
                         case XmlTypeCode.GMonthDay:
-                            return new SingleDuration(XQDuration.parseDuration(node.StringValue), XQType.G_MONTH_DAY);
+                            return new SingleMoment(XQGregorian.parse(node.StringValue.Trim(), "gMonthDay"), XQType.G_MONTH_DAY);
                         case XmlTypeCode.GYear:
-                            return new SingleDuration(XQDuration.parseDuration(node.StringValue), XQType.G_YEAR);
+                            return new SingleMoment(XQGregorian.parse(node.StringValue.Trim(), "gYear"), XQType.G_YEAR);
                         case XmlTypeCode.GYearMonth:
-                            return new SingleDuration(XQDuration.parseDuration(node.StringValue), XQType.G_YEAR_MONTH);
+                            return new SingleMoment(XQGregorian.parse(node.StringValue.Trim(), "gYearMonth"), XQType.G_YEAR_MONTH);
                         case XmlTypeCode.DayTimeDuration:
                             return new SingleDuration(XQDuration.parseDuration(node.StringValue), XQType.DAY_TIME_DURATION);
                         case XmlTypeCode.YearMonthDuration:
@@ -210,7 +210,7 @@ namespace System.Qizx.XQuery.Dt
                         case XmlTypeCode.Base64Binary:
                             return new SingleBinary(Util.Binary.parseBase64Binary(node.ValueAsString), XQType.BASE64_BINARY);
                         case XmlTypeCode.HexBinary:
-                            return new SingleBinary(Util.Binary.parseHexBinary(node.ValueAsString), XQType.BASE64_BINARY);
+                            return new SingleBinary(Util.Binary.parseHexBinary(node.ValueAsString), XQType.HEX_BINARY);
                         case XmlTypeCode.Language:
                             return new SingleString(node.ValueAsString, XQType.LANGUAGE);
                         case XmlTypeCode.NCName:

@@ -1,6 +1,6 @@
 namespace System.Qizx.XQuery.Dt
 {
-    /// <summary>A binary value (xs:base64Binary).</summary>
+    /// <summary>A binary value (xs:base64Binary or xs:hexBinary).</summary>
     [Serializable]
     public class SingleBinary : BaseValue
     {
@@ -13,7 +13,10 @@ namespace System.Qizx.XQuery.Dt
         }
 
         public override object Object { get { return value; } }
-        public override string ValueAsString { get { return Convert.ToBase64String(value); } }
+        public override string ValueAsString
+        {
+            get { return itemType == XQType.HEX_BINARY ? Convert.ToHexString(value) : Convert.ToBase64String(value); }
+        }
 
         /// <summary>Binary values only compare for equality.</summary>
         public override int CompareTo(XQItem that, ComparisonContext context, int flags)

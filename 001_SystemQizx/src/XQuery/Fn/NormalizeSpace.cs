@@ -23,7 +23,7 @@ namespace System.Qizx.XQuery.Fn
 			bool needSpace = false;
 			for (int i = 0, len = src.Length; i < len; i++) {
 				char c = src [i];
-				if (Char.IsWhiteSpace (c)) {
+				if (c == ' ' || c == '\t' || c == '\n' || c == '\r') {
 					if (sb.Length > 0)
 						needSpace = true;
 				} else {

@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace System.Qizx.XQuery.Fn
 {
     /**
@@ -32,7 +34,8 @@ namespace System.Qizx.XQuery.Fn
                     srcval = focus.currentItem().ValueAsString;
                 } else
                     srcval = args[0].evalAsOptString(focus, context);
-                return srcval == null ? 0 : srcval.Length;
+                // characters, not UTF-16 units: the low half of a surrogate pair is not counted
+                return srcval == null ? 0 : srcval.Length - srcval.Count(char.IsLowSurrogate);
             }
         }
     }

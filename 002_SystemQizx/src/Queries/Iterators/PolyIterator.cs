@@ -521,7 +521,7 @@ namespace System.Qizx.Queries.Iterators
 		}
 		
 		/// <summary>
-		/// Advances the first child, then realigns each later child at or after its predecessor.
+		/// Advances the first child, then realigns each later child strictly after its predecessor.
 		/// Any child reaching rangeEnd ends the search.
 		/// </summary>
 		private bool phraseNextBefore(int rangeEnd)
@@ -535,7 +535,7 @@ namespace System.Qizx.Queries.Iterators
 				int del = iterators[0].NodeId;
 				for (i = 1; i < iterators.Length; i++)
 				{
-					if (!iterators[i].skipToNode(del, rangeEnd))
+					if (!iterators[i].skipToNode(del + 1, rangeEnd))
 						return false;
 					del = iterators[i].NodeId;
 					if (!(del < rangeEnd))

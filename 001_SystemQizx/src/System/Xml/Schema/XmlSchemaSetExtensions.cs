@@ -186,8 +186,8 @@ namespace System.Xml.Schema
 
 				foreach ( XmlSchemaObject item in schemaComplexType.Attributes )
 				{
-					XmlSchemaAttribute xattr = ( XmlSchemaAttribute ) item;
-					if ( xattr.QualifiedName.Equals ( attributeName ) )
+					XmlSchemaAttribute xattr = item as XmlSchemaAttribute;
+					if ( xattr != null && xattr.QualifiedName.Equals ( attributeName ) )
 					{
 						if ( xattr.SchemaTypeName != null && !xattr.SchemaTypeName.IsEmpty )
 						{
