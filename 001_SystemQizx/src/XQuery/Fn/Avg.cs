@@ -150,7 +150,7 @@ namespace System.Qizx.XQuery.Fn
                             {
                                 if (!arg1.Next()) {
                                     return new SingleDuration(
-                                        XQDuration.newYearMonth((int)Math.Floor(doubleRes / card + 0.5)));
+                                        XQDuration.newYearMonth((int)Round.Exec.halfUp(doubleRes / card)));
                                 }
                                 others = arg1.ItemType.quickCode();
                                 if (others == resultType)

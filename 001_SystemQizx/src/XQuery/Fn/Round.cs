@@ -54,7 +54,7 @@ namespace System.Qizx.XQuery.Fn
             }
 
             // halves go towards positive infinity (Math.Round goes to even); keeps the sign of -0.5..-0
-            private static double halfUp(double d)
+            internal static double halfUp(double d)
             {
                 double r = Math.Floor(d);
                 return Math.CopySign(d - r >= 0.5 ? r + 1 : r, d);

@@ -159,7 +159,7 @@ namespace System.Qizx.XQuery.Op
                         context.error(XQException.FODT0002, this, "invalid argument");
 
                     return SingleDuration.newYM(XQDuration.newYearMonth(
-                                            (int)Math.Floor(duration.TotalMonths * sc + 0.5)));
+                                            (int)Round.Exec.halfUp(duration.TotalMonths * sc)));
                 } catch (XQDateTimeException e) {
                     context.error(ERRC_BADTYPE, this, "OOPS " + e);
                     return null;
