@@ -231,43 +231,43 @@ namespace System.Qizx.Xdm
         /// </summary>
         /// <param name="nodeFilter">a node filter (should not be null)</param>
         /// <returns> an iterator</returns>
-		public abstract NodeSequenceBase GetChildren(NodeFilter NodeFilter);
+		public abstract NodeSequenceBase GetChildren(NodeFilter nodeFilter);
         /// <summary>
         /// Returns an iterator over descendant nodes matching the specified nodefilter.
         /// </summary>
         /// <param name="nodeFilter">a node filter (should not be null)</param>
         /// <returns> an iterator</returns>
-        public abstract NodeSequenceBase GetDescendants(NodeFilter NodeFilter);
+        public abstract NodeSequenceBase GetDescendants(NodeFilter nodeFilter);
         /// <summary>
         /// Returns an iterator over descendant or self nodes matching the specified nodefilter.
         /// </summary>
         /// <param name="nodeFilter">a node filter (should not be null)</param>
         /// <returns> an iterator</returns>
-		public abstract NodeSequenceBase GetDescendantsOrSelf(NodeFilter NodeFilter);
+		public abstract NodeSequenceBase GetDescendantsOrSelf(NodeFilter nodeFilter);
         /// <summary>
         /// Returns an iterator over following nodes matching the specified nodefilter.
         /// </summary>
         /// <param name="nodeFilter">a node filter (should not be null)</param>
         /// <returns> an iterator</returns>
-        public abstract NodeSequenceBase GetFollowing(NodeFilter NodeFilter);
+        public abstract NodeSequenceBase GetFollowing(NodeFilter nodeFilter);
         /// <summary>
         /// Returns an iterator over following-sibling nodes matching the specified nodefilter.
         /// </summary>
         /// <param name="nodeFilter">a node filter (should not be null)</param>
         /// <returns> an iterator</returns>
-        public abstract NodeSequenceBase GetFollowingSiblings(NodeFilter NodeFilter);
+        public abstract NodeSequenceBase GetFollowingSiblings(NodeFilter nodeFilter);
         /// <summary>
         /// Returns an iterator over preceding nodes matching the specified nodefilter.
         /// </summary>
         /// <param name="nodeFilter">a node filter (should not be null)</param>
         /// <returns> an iterator</returns>
-        public abstract NodeSequenceBase GetPreceding(NodeFilter NodeFilter);
+        public abstract NodeSequenceBase GetPreceding(NodeFilter nodeFilter);
         /// <summary>
         /// Returns an iterator over preceding-sibling nodes matching the specified nodefilter.
         /// </summary>
         /// <param name="nodeFilter">a node filter (should not be null)</param>
         /// <returns> an iterator</returns>
-        public abstract NodeSequenceBase GetPrecedingSiblings(NodeFilter NodeFilter);
+        public abstract NodeSequenceBase GetPrecedingSiblings(NodeFilter nodeFilter);
         
         /// <summary>
         /// Returns the position in the document (or just in the result tree
@@ -331,7 +331,7 @@ namespace System.Qizx.Xdm
 		public abstract Qizx.Api.Node GetAttributeNode(QName attrName);
 		public abstract string GetNamespaceUri(string prefix);
         public abstract BasicNode GetBasicNode();
-        public abstract int CompareTo(XQItem that, ComparisonContext ctxt, int implicitTimezone);
+        public abstract int CompareTo(XQItem that, ComparisonContext ctxt, int flags);
         
         /// <summary> compares the string-value of this node and another node character by
         /// character.
@@ -419,15 +419,15 @@ namespace System.Qizx.Xdm
             BasicNode cnode = this;
             BasicNode sibling;
             // search first sibling:
-            while ((sibling = (BasicNode)cnode.NextSibling) == null)
+            while ((sibling = cnode.NextSibling) == null)
             {
                 // if none, look further for ancestors' siblings:
-                System.Qizx.Api.Node parent = (BasicNode)cnode.GetParent();
+                BasicNode parent = (BasicNode)cnode.GetParent();
                 // Reaching the root without a sibling means this subtree is last in document
                 // order.
                 if (parent == null)
                     return null;
-                cnode = parent as BasicNode; // parent is in the same tree
+                cnode = parent; // parent is in the same tree
             }
             return (sibling);
         }
@@ -469,7 +469,6 @@ namespace System.Qizx.Xdm
         {
             try
             {
-                string rep = NodeKind + "(";
                 switch ( NodeType )
                 {
                     case XdmNodeType.Element:

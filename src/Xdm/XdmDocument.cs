@@ -13,7 +13,7 @@ namespace System.Qizx.Xdm
         private readonly List<XdmAttribute> idAttributes = new List<XdmAttribute>();
         private readonly XmlSchemaSet schemas;
 
-        public XdmDocument() : this((string) null) { }
+        public XdmDocument() : this(null) { }
 
         public XdmDocument(string baseURI) : base(new CoreDataModel(baseURI), null)
         {

@@ -686,7 +686,7 @@ namespace System.Qizx.Xdm
             {
                 if (at.NodeType == XdmNodeType.Namespace)
                 {
-                    if ((XmlQualifiedName)at.NodeName == (XmlQualifiedName)ns.NodeName)
+                    if (at.NodeName == ns.NodeName)
                         return false;
                 }
             }
@@ -731,7 +731,7 @@ namespace System.Qizx.Xdm
                 // Same expanded name: the existing node keeps its place and only takes the new
                 // value. attr itself is not linked and its parent is not set, and false is
                 // returned.
-                if ((XmlQualifiedName)at._name.InternalQName == (XmlQualifiedName)attr._name.InternalQName)
+                if (at._name.InternalQName == attr._name.InternalQName)
                 {
                     // replace value
                     at._strValue = attr._strValue;
@@ -789,23 +789,22 @@ namespace System.Qizx.Xdm
                 return;
 
             XdmNode last = LastChild;
-            XdmNode first = newChild;
             
 			// Empty
             if (last == null) 
             {
-                first._nextSibling = first;
-                _lastChild = first;
-                first._parent = this;
+                newChild._nextSibling = newChild;
+                _lastChild = newChild;
+                newChild._parent = this;
             }
 			else 
 			{
                 // Splice after the old last child and make the new node last. With A, B (B links
                 // to A), appending C sets C to A, B to C and _lastChild to C.
-                first._nextSibling = last._nextSibling;
-                last._nextSibling = first;
-                _lastChild = first;
-                first._parent = this;
+                newChild._nextSibling = last._nextSibling;
+                last._nextSibling = newChild;
+                _lastChild = newChild;
+                newChild._parent = this;
             }
         }
 
@@ -970,23 +969,22 @@ namespace System.Qizx.Xdm
                 return newChild;
 
             XdmNode last = LastChild;
-            XdmNode first = newChild;
             
 			// Empty
             if (last == null) 
             {
-                first._nextSibling = first;
-                _lastChild = first;
-                first._parent = this;
+                newChild._nextSibling = newChild;
+                _lastChild = newChild;
+                newChild._parent = this;
             }
 			else 
 			{
                 // Same splice as AppendChild, but _lastChild stays put, so the new node lands
                 // after the last child, which in a ring means first. With A, B, prepending C sets
                 // C to A and B to C.
-                first._nextSibling = last._nextSibling;
-                last._nextSibling = first;
-                first._parent = this;
+                newChild._nextSibling = last._nextSibling;
+                last._nextSibling = newChild;
+                newChild._parent = this;
             }
             return newChild;
         }
@@ -1088,10 +1086,10 @@ namespace System.Qizx.Xdm
 
         internal override Node GetPreviousSibling (){
             // Linear scan from the first child, so cost grows with the number of siblings.
-            for (XdmNode _node = _parent != null ? _parent.FirstChild : null; _node != null; _node = (XdmNode) _node.NextSibling)
+            for (XdmNode sibling = _parent != null ? _parent.FirstChild : null; sibling != null; sibling = (XdmNode) sibling.NextSibling)
             {
-                if (_node.NextSibling == this)
-                    return _node;
+                if (sibling.NextSibling == this)
+                    return sibling;
             }
             return null;
 
@@ -1148,14 +1146,14 @@ namespace System.Qizx.Xdm
                 if (info.Validity == XmlSchemaValidity.NotKnown)
                 {
                     XmlSchemaSet schemas = this.Schemas;
-                    ICollection attSchemas = schemas.Schemas (NamespaceURI);
-                    foreach (XmlSchema schema in attSchemas)
+                    ICollection nsSchemas = schemas.Schemas (NamespaceURI);
+                    foreach (XmlSchema schema in nsSchemas)
                     {
-                        XmlSchemaObject att = schema.Elements[(XmlQualifiedName)NodeName];
-                        if (att != null)
+                        XmlSchemaObject decl = schema.Elements[NodeName];
+                        if (decl != null)
                         {
                             XdmSchemaInfo info2 = new XdmSchemaInfo();
-                            XmlSchemaElement element = att as XmlSchemaElement;
+                            XmlSchemaElement element = decl as XmlSchemaElement;
                             info2.SchemaElement = element;
                             info2.Validity = XmlSchemaValidity.Valid;
                             info2.DataType = schemas.GetDataType (element);

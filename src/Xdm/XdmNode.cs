@@ -231,10 +231,10 @@ namespace System.Qizx.Xdm
             XdmDocument doc = OwnerDocument;
             if (doc != null && node != doc)
             {
-                string id = doc.BaseURI;
-                if (!string.IsNullOrEmpty(id))
+                string docBaseUri = doc.BaseURI;
+                if (!string.IsNullOrEmpty(docBaseUri))
                 {
-                    _coreDataModel._baseURI = id;
+                    _coreDataModel._baseURI = docBaseUri;
                 }
             }
             return _coreDataModel._baseURI;
@@ -277,24 +277,24 @@ namespace System.Qizx.Xdm
             if (!(that is XdmNode))
                 return Qizx.Util.Basic.Comparison.of(DocPosition(), that.DocPosition());
             
-            XdmNode fromDoc = (XdmNode) that;
+            XdmNode otherNode = (XdmNode) that;
             XdmNode top = Top;
-            XdmNode fromTop = fromDoc.Top;
-            if (top != fromTop)
+            XdmNode otherTop = otherNode.Top;
+            if (top != otherTop)
                 // not in the same tree
-                return Qizx.Util.Basic.Comparison.of(top.DocPosition(), fromTop.DocPosition());
+                return Qizx.Util.Basic.Comparison.of(top.DocPosition(), otherTop.DocPosition());
             // an attribute comes after its element and before the element's children
-            XdmNode px = NodeSequenceBase.IsAttr(this) ? _parent : this, py = NodeSequenceBase.IsAttr(fromDoc) ? fromDoc._parent : fromDoc;
-            if (px != py && (px != this || py != fromDoc))
-                return px != this && px.Contains(py) ? -1 : py != fromDoc && py.Contains(px) ? 1 : px.DocumentOrderCompareTo(py);
-            if (px == py && (px == this) != (py == fromDoc))
+            XdmNode px = NodeSequenceBase.IsAttr(this) ? _parent : this, py = NodeSequenceBase.IsAttr(otherNode) ? otherNode._parent : otherNode;
+            if (px != py && (px != this || py != otherNode))
+                return px != this && px.Contains(py) ? -1 : py != otherNode && py.Contains(px) ? 1 : px.DocumentOrderCompareTo(py);
+            if (px == py && (px == this) != (py == otherNode))
                 return px == this ? -1 : 1;
             
-            if (order >= 0 && fromDoc.order >= 0)
-                return Qizx.Util.Basic.Comparison.of(order, fromDoc.order);
+            if (order >= 0 && otherNode.order >= 0)
+                return Qizx.Util.Basic.Comparison.of(order, otherNode.order);
             
-            for (; fromDoc != null; fromDoc = (XdmNode) fromDoc.NextNode)
-                if (fromDoc == this)
+            for (; otherNode != null; otherNode = (XdmNode) otherNode.NextNode)
+                if (otherNode == this)
                     return 1;
             
             return - 1;
@@ -646,10 +646,7 @@ namespace System.Qizx.Xdm
                 return _parent.GetOwnerDocument() as XdmDocument;
             }
             
-            XdmDocument doc = this as XdmDocument;
-            if (doc != null)
-                return doc;
-            return null;
+            return this as XdmDocument;
         }
         
         public virtual void  RemoveChild(XdmNode childNode)
@@ -1013,8 +1010,8 @@ namespace System.Qizx.Xdm
             w.WriteProcessingInstruction(target, _strValue);
         }
 
-        internal XdmProcessingInstruction(CoreDataModel enclosingInstance, System.String target, System.String value)
-            : base(enclosingInstance, value)
+        internal XdmProcessingInstruction(CoreDataModel model, System.String target, System.String value)
+            : base(model, value)
         {
             this.target = target;
         }
