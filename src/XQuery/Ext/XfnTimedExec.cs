@@ -38,14 +38,12 @@ namespace System.Qizx.XQuery.Ext
 			{
 				context.at (this);
 
-				long time = (DateTime.Now.Ticks - 621355968000000000L) / 10000;
+				long time = (DateTime.Now.Ticks - DateTime.UnixEpoch.Ticks) / TimeSpan.TicksPerMillisecond;
 				XQValue rs = args[0].eval (focus, context);
-				long size = 0;
 				while (rs.Next ()) {
-					size++;
 				}
 				
-				return (DateTime.Now.Ticks - 621355968000000000L) / 10000 - time;
+				return (DateTime.Now.Ticks - DateTime.UnixEpoch.Ticks) / TimeSpan.TicksPerMillisecond - time;
 			}
 		}
 	}

@@ -42,24 +42,24 @@ namespace System.Qizx.XQuery.Fn
                 int others;
 
                 switch (resultType) {
-                    case 4:
-                    case 5:
+                    case XQItemType.Q_DOUBLE:
+                    case XQItemType.Q_ANYDOUBLE:
                         doubleRes = curritem.ValueAsDouble;
-                        resultType = 4;
+                        resultType = XQItemType.Q_DOUBLE;
                         break;
-                    case 3:
+                    case XQItemType.Q_FLOAT:
                         floatRes = curritem.ValueAsFloat;
                         break;
-                    case 2:
+                    case XQItemType.Q_DECIMAL:
                         decRes = curritem.ValueAsDecimal;
                         break;
-                    case 1:
+                    case XQItemType.Q_INTEGER:
                         longRes = curritem.ValueAsInteger;
                         break;
-                    case 10:
+                    case XQItemType.Q_YEARMONTHDURATION:
                         doubleRes = curritem.Duration.TotalMonths;
                         break;
-                    case 11:
+                    case XQItemType.Q_DAYTIMEDURATION:
                         doubleRes = curritem.Duration.TotalSeconds;
                         break;
                     default:
@@ -68,24 +68,24 @@ namespace System.Qizx.XQuery.Fn
                 }
                 for (;; card++) {
                     switch (resultType) {
-                        case 4: // Double:
+                        case XQItemType.Q_DOUBLE:
                             {
                                 if (!arg1.Next())
                                     return new SingleDouble(doubleRes / card);
                                 others = arg1.ItemType.quickCode();
-                                if (XQItemType.isNumeric(others) || others == 5)
+                                if (XQItemType.isNumeric(others) || others == XQItemType.Q_ANYDOUBLE)
                                     doubleRes += arg1.ValueAsDouble;
                                 else
                                     context.incompatibleType(card, "double", this);
                                 break;
                             }
-                        case 3: // XSFloat:
+                        case XQItemType.Q_FLOAT:
                             {
                                 if (!arg1.Next())
                                     return new SingleFloat(floatRes / card);
                                 others = arg1.ItemType.quickCode();
-                                if (others == 4 || others == 5) {
-                                    resultType = 4;
+                                if (others == XQItemType.Q_DOUBLE || others == XQItemType.Q_ANYDOUBLE) {
+                                    resultType = XQItemType.Q_DOUBLE;
                                     doubleRes = floatRes + arg1.ValueAsDouble;
                                 } else if (XQItemType.isNumeric(others))
                                     floatRes += arg1.ValueAsFloat;
@@ -93,23 +93,23 @@ namespace System.Qizx.XQuery.Fn
                                     context.incompatibleType(card, "float", this);
                                 break;
                             }
-                        case 2: // XSInt/XSDecimal:
+                        case XQItemType.Q_DECIMAL:
                             {
                                 if (!arg1.Next())
                                     return new SingleDecimal(Conversion.divide(decRes, card));
                                 others = arg1.ItemType.quickCode();
                                 switch (others) {
-                                    case 4: // Double:
-                                    case 5:
-                                        resultType = 4;
+                                    case XQItemType.Q_DOUBLE:
+                                    case XQItemType.Q_ANYDOUBLE:
+                                        resultType = XQItemType.Q_DOUBLE;
                                         doubleRes = Decimal.ToDouble(decRes) + arg1.ValueAsDouble;
                                         break;
-                                    case 3: // XSFloat:
+                                    case XQItemType.Q_FLOAT:
                                         resultType = others;
                                         floatRes = Decimal.ToSingle(decRes) + arg1.ValueAsFloat;
                                         break;
-                                    case 1: // XSInt/XSDecimal:
-                                    case 2:
+                                    case XQItemType.Q_INTEGER:
+                                    case XQItemType.Q_DECIMAL:
                                         decRes = Decimal.Add(decRes, arg1.ValueAsDecimal);
                                         break;
                                     default:
@@ -118,26 +118,26 @@ namespace System.Qizx.XQuery.Fn
                                 }
                                 break;
                             }
-                        case 1: // XSInt/XSDecimal:
+                        case XQItemType.Q_INTEGER:
                             {
                                 if (!arg1.Next())
                                     return new SingleDecimal(Conversion.divide(new decimal(longRes), card));
                                 others = arg1.ItemType.quickCode();
                                 switch (others) {
-                                    case 4: // Double:
-                                    case 5:
-                                        resultType = 4;
+                                    case XQItemType.Q_DOUBLE:
+                                    case XQItemType.Q_ANYDOUBLE:
+                                        resultType = XQItemType.Q_DOUBLE;
                                         doubleRes = longRes + arg1.ValueAsDouble;
                                         break;
-                                    case 3:
+                                    case XQItemType.Q_FLOAT:
                                         resultType = others;
                                         floatRes = longRes + arg1.ValueAsFloat;
                                         break;
-                                    case 2:
+                                    case XQItemType.Q_DECIMAL:
                                         resultType = others;
                                         decRes = Decimal.Add(new decimal(longRes), arg1.ValueAsDecimal);
                                         break;
-                                    case 1:
+                                    case XQItemType.Q_INTEGER:
                                         longRes += arg1.ValueAsInteger;
                                         break;
                                     default:
@@ -146,7 +146,7 @@ namespace System.Qizx.XQuery.Fn
                                 }
                                 break;
                             }
-                        case 10: // XSYearMonthDuration:
+                        case XQItemType.Q_YEARMONTHDURATION:
                             {
                                 if (!arg1.Next()) {
                                     return new SingleDuration(
@@ -159,7 +159,7 @@ namespace System.Qizx.XQuery.Fn
                                     context.incompatibleType(card, "yearMonthDuration", this);
                                 break;
                             }
-                        case 11: // XSDayTimeDuration:
+                        case XQItemType.Q_DAYTIMEDURATION:
                             {
                                 if (!arg1.Next())
                                     return new SingleDuration(XQDuration.newDayTime(doubleRes / card));

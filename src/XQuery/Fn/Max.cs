@@ -49,31 +49,31 @@ namespace System.Qizx.XQuery.Fn
                 int others;
 
                 switch (resultType) {
-                    case 4:
-                    case 5:
+                    case XQItemType.Q_DOUBLE:
+                    case XQItemType.Q_ANYDOUBLE:
                         doubleRes = curritem.ValueAsDouble;
                         if (Double.IsNaN (doubleRes)) {
                             return new SingleDouble (doubleRes);
                         }
-                        resultType = 4;
+                        resultType = XQItemType.Q_DOUBLE;
                         break;
-                    case 3:
+                    case XQItemType.Q_FLOAT:
                         floatRes = curritem.ValueAsFloat;
                         break;
-                    case 2:
+                    case XQItemType.Q_DECIMAL:
                         decRes = curritem.ValueAsDecimal;
                         break;
-                    case 1:
+                    case XQItemType.Q_INTEGER:
                         intRes = curritem.ValueAsInteger;
                         break;
-                    case 10:
+                    case XQItemType.Q_YEARMONTHDURATION:
                         intRes = curritem.Duration.TotalMonths;
                         break;
-                    case 11:
+                    case XQItemType.Q_DAYTIMEDURATION:
                         doubleRes = curritem.Duration.TotalSeconds;
                         break;
-                    case 6: // XSString:
-                    case 14: //XSAnyURI:
+                    case XQItemType.Q_STRING:
+                    case XQItemType.Q_ANYURI:
                         strRes = curritem.ValueAsString;
                         break;
                     default:
@@ -84,24 +84,24 @@ namespace System.Qizx.XQuery.Fn
                 }
                 for (;; card++) {
                     switch (resultType) {
-                        case 4: // Double:
+                        case XQItemType.Q_DOUBLE:
                             {
                                 if (!s1.Next ())
                                     return new SingleDouble (doubleRes);
                                 others = s1.ItemType.quickCode ();
-                                if (XQItemType.isNumeric (others) || others == 5)
+                                if (XQItemType.isNumeric (others) || others == XQItemType.Q_ANYDOUBLE)
                                     doubleRes = doubleResult (s1, doubleRes);
                                 else
                                     context.incompatibleType (card, "double", this);
                                 break;
                             }
-                        case 3: // XSFloat:
+                        case XQItemType.Q_FLOAT:
                             {
                                 if (!s1.Next ())
                                     return new SingleFloat (floatRes);
                                 others = s1.ItemType.quickCode ();
-                                if (others == 4 || others == 5) {
-                                    resultType = 4;
+                                if (others == XQItemType.Q_DOUBLE || others == XQItemType.Q_ANYDOUBLE) {
+                                    resultType = XQItemType.Q_DOUBLE;
                                     doubleRes = doubleResult (s1, floatRes);
                                 } else if (XQItemType.isNumeric (others))
                                     floatRes = floatResult (s1, floatRes);
@@ -109,25 +109,25 @@ namespace System.Qizx.XQuery.Fn
                                     context.incompatibleType (card, "float", this);
                                 break;
                             }
-                        case 2: // XSInt/XSDecimal:
+                        case XQItemType.Q_DECIMAL:
                             {
                                 if (!s1.Next ())
                                     return new SingleDecimal (decRes);
                                 others = s1.ItemType.quickCode ();
                                 switch (others) {
-                                    case 4: // Double:
-                                    case 5:
-                                        resultType = 4;
+                                    case XQItemType.Q_DOUBLE:
+                                    case XQItemType.Q_ANYDOUBLE:
+                                        resultType = XQItemType.Q_DOUBLE;
                                         doubleRes = doubleResult (s1,
                                             Decimal.ToDouble (decRes));
                                         break;
-                                    case 3: // XSFloat:
+                                    case XQItemType.Q_FLOAT:
                                         resultType = others;
                                         floatRes = floatResult (s1,
                                             Decimal.ToSingle (decRes));
                                         break;
-                                    case 1: // XSInt/XSDecimal:
-                                    case 2:
+                                    case XQItemType.Q_INTEGER:
+                                    case XQItemType.Q_DECIMAL:
                                         decRes = decimalResult (s1, decRes);
                                         break;
                                     default:
@@ -136,26 +136,26 @@ namespace System.Qizx.XQuery.Fn
                                 }
                                 break;
                             }
-                        case 1: // XSInt/XSDecimal:
+                        case XQItemType.Q_INTEGER:
                             {
                                 if (!s1.Next ())
                                     return new SingleInteger (intRes);
                                 others = s1.ItemType.quickCode ();
                                 switch (others) {
-                                    case 4: // Double:
-                                    case 5:
-                                        resultType = 4;
+                                    case XQItemType.Q_DOUBLE:
+                                    case XQItemType.Q_ANYDOUBLE:
+                                        resultType = XQItemType.Q_DOUBLE;
                                         doubleRes = doubleResult (s1, intRes);
                                         break;
-                                    case 3:
+                                    case XQItemType.Q_FLOAT:
                                         resultType = others;
                                         floatRes = floatResult (s1, intRes);
                                         break;
-                                    case 2:
+                                    case XQItemType.Q_DECIMAL:
                                         resultType = others;
                                         decRes = decimalResult (s1, new decimal (intRes));
                                         break;
-                                    case 1:
+                                    case XQItemType.Q_INTEGER:
                                         intRes = Math.Max (intRes, s1.ValueAsInteger);
                                         break;
                                     default:
@@ -164,19 +164,19 @@ namespace System.Qizx.XQuery.Fn
                                 }
                                 break;
                             }
-                        case 10: // XSYearMonthDuration:
+                        case XQItemType.Q_YEARMONTHDURATION:
                             {
                                 if (!s1.Next ())
                                     return new SingleDuration (XQDuration.newYearMonth ((int)intRes));
 
                                 others = s1.ItemType.quickCode ();
                                 if (others == resultType)
-                                    intRes = Math.Max (intRes, (long) s1.Duration.TotalMonths);
+                                    intRes = Math.Max (intRes, s1.Duration.TotalMonths);
                                 else
                                     context.incompatibleType (card, "yearMonthDuration", this);
                                 break;
                             }
-                        case 11: // XSDayTimeDuration:
+                        case XQItemType.Q_DAYTIMEDURATION:
                             {
                                 if (!s1.Next ())
                                     return new SingleDuration (XQDuration.newDayTime (doubleRes));
@@ -188,13 +188,13 @@ namespace System.Qizx.XQuery.Fn
                                     context.incompatibleType (card, "dayTimeDuration", this);
                                 break;
                             }
-                        case 14: // XSAnyURI:
-                        case 6: // XSString:
+                        case XQItemType.Q_ANYURI:
+                        case XQItemType.Q_STRING:
                             {
                                 if (!s1.Next ())
                                     return new SingleString (strRes);
                                 others = s1.ItemType.quickCode ();
-                                if (others != 6 && others != 14)
+                                if (others != XQItemType.Q_STRING && others != XQItemType.Q_ANYURI)
                                     context.incompatibleType (card, "string", this);
                                 String val2 = s1.ValueAsString;
                                 if (StringValue.compare (val2, strRes, collator) > 0)
@@ -210,7 +210,7 @@ namespace System.Qizx.XQuery.Fn
                                     context.incompatibleType (card, "current item", this);
                                 XQItem val2 = s1.Item;
                                 int res = val2.CompareTo (otherRes, tmpCtx, XQItemCompareType.COMPAR_VALUE);
-                                if (res == 2) // NaN
+                                if (res == BaseValue.INCOMPARABLE)
                                     context.incompatibleType (card, "current item", this);
                                 if (res > 0)
                                     otherRes = val2;

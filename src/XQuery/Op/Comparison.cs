@@ -219,9 +219,9 @@ namespace System.Qizx.XQuery.Op
 			return TEST;
 		}
 
-		public static readonly Test TEST = new AnonymousClassTest();
+		public static readonly Test TEST = new LeTest();
 
-		public class AnonymousClassTest:Test
+		public class LeTest:Test
 		{
 			public virtual System.String Name
 			{
@@ -252,9 +252,9 @@ namespace System.Qizx.XQuery.Op
 			return TEST;
 		}
 
-		public static readonly Test TEST = new AnonymousClassTest();
+		public static readonly Test TEST = new EqTest();
 
-		public class AnonymousClassTest:Test
+		public class EqTest:Test
 		{
 			public virtual System.String Name
 			{
@@ -265,7 +265,7 @@ namespace System.Qizx.XQuery.Op
 			}
 			public virtual bool make(int diff)
 			{
-				return diff == 0;
+				return diff == EQ;
 			}
 			public virtual Test reverse()
 			{
@@ -295,18 +295,14 @@ namespace System.Qizx.XQuery.Op
 			operands[1] = context.staticCheck(operands[1], 0);
 			XQItemType type1 = operands[0].getType().itemType();
 			XQItemType type2 = operands[1].getType().itemType();
-			int c1 = type1.quickCode();
-			int c2 = type2.quickCode();
-			return Expression.combinedTypes(c1, c2);
+			return Expression.combinedTypes(type1, type2);
 		}
 		
 		protected internal static int combinedArgTypes(XQItem op1, XQItem op2)
 		{
 			XQItemType type1 = op1.ItemType;
 			XQItemType type2 = op2.ItemType;
-			int c1 = type1.quickCode();
-			int c2 = type2.quickCode();
-			return Expression.combinedTypes(c1, c2);
+			return Expression.combinedTypes(type1, type2);
 		}
 	}
 }

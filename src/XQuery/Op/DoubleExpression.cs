@@ -25,15 +25,15 @@ namespace System.Qizx.XQuery.Op
         /**
          * The value
          */
-        public double value_Renamed;
+        public double value;
 
         public override int Flags {
             get { return ISCONST_FLAG; }
         }
 
-        public DoubleLiteral(double value_Renamed)  : base()
+        public DoubleLiteral(double value)  : base()
         {
-            this.value_Renamed = value_Renamed;
+            this.value = value;
             type = XQType.DOUBLE;
         }
 
@@ -45,11 +45,11 @@ namespace System.Qizx.XQuery.Op
         public override void Dump(ExprDisplay d)
         {
             d.header(this);
-            d.property("value", "double " + value_Renamed);
+            d.property("value", "double " + value);
         }
         public override double evalAsDouble(Focus focus, EvalContext context)
         {
-            return value_Renamed;
+            return value;
         }
     }
 }

@@ -96,16 +96,16 @@ namespace System.Qizx.XQuery.Op
          * @param focus             evaluation focus
          * @param context           evaluation context
          * @param inherited         inherited common match options from parent expr
-         * @param heritedWeight     inherited weight from parent expr
+         * @param inheritedWeight   inherited weight from parent expr
          */
         protected internal virtual void expandOptions(Selection s, Focus focus,
                                                       EvalContext context,
                                                       MatchOptions inherited,
-                                                      float heritedWeight)
+                                                      float inheritedWeight)
         {
             s.MatchOptions = expandMatchOptions(inherited);
             s.setPosFilters(expandPositionFilters(focus, context));
-            s.Weight = expandWeight(focus, context, heritedWeight);
+            s.Weight = expandWeight(focus, context, inheritedWeight);
         }
 
         /**
@@ -120,7 +120,7 @@ namespace System.Qizx.XQuery.Op
             if (posFilters == null)
                 return null;
 
-            PosFilters pf = new PosFilters((PosFilters) posFilters);
+            PosFilters pf = new PosFilters(posFilters);
             if (posFilters.distance != null) {
                 pf.distanceRange = posFilters.distance.evaluate(focus, context);
             }

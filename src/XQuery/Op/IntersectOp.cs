@@ -30,7 +30,7 @@ namespace System.Qizx.XQuery.Op
 			{
 				this.enclosingInstance = enclosingInstance;
 			}
-			public IntersectOp Enclosing_Instance
+			public IntersectOp EnclosingInstance
 			{
 				get 
 				{

@@ -15,7 +15,7 @@ namespace System.Qizx.XQuery.Op
 			d.header (this);
 			d.property ("value", value);
 		}
-		public TextLiteral(System.String value_Renamed):base(value_Renamed)
+		public TextLiteral(System.String value):base(value)
 		{
 		}
 		public override void  EvalAsEvents(Xdm.XMLPushStreamBase output, Focus focus, EvalContext context)

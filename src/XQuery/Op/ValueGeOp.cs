@@ -10,8 +10,8 @@ namespace System.Qizx.XQuery.Op
 		public ValueGeOp(Expression expr1, Expression expr2):base(expr1, expr2)
 		{
 		}
-        public static readonly Test TEST = new AnonymousClassTest();
-        public class AnonymousClassTest : Test
+        public static readonly Test TEST = new GeTest();
+        public class GeTest : Test
         {
             public virtual string Name
             {
@@ -23,7 +23,7 @@ namespace System.Qizx.XQuery.Op
 
             public virtual bool make(int diff)
             {
-                return diff == 0 || diff == 1;
+                return diff == EQ || diff == GT;
             }
 
             public virtual Test reverse()

@@ -12,9 +12,9 @@ namespace System.Qizx.XQuery.Op
             return TEST;
         }
 
-        public static readonly Test TEST = new AnonymousClassTest();
+        public static readonly Test TEST = new NeTest();
 
-        public class AnonymousClassTest : Test
+        public class NeTest : Test
         {
             public virtual string Name
             {
@@ -23,7 +23,7 @@ namespace System.Qizx.XQuery.Op
 
             public virtual bool make(int diff)
             {
-                return diff != 0;
+                return diff != EQ;
             }
 
             public virtual Test reverse()
