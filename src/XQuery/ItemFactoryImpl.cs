@@ -51,8 +51,8 @@ namespace System.Qizx.XQuery
                 FONIDocument doc = (FONIDocument) parser.parseDocument(source);
                 FONIDataModel dm = new FONIDataModel(doc);
                 return dm.DocumentNode;
-            } catch (Exception ioe) {
-                throw new EvaluationException(ioe.Message, ioe);
+            } catch (Exception e) {
+                throw new EvaluationException(e.Message, e);
             }
         }
         public virtual Item CreateItem(XMLPullStream source) {

@@ -28,8 +28,8 @@ namespace System.Qizx.XQuery.Dt
 
         public override decimal ValueAsDecimal {
             get {
-                long mcsec = (long) (this.ValueAsDouble * 1000);
-                return new decimal(mcsec) / 1000;
+                long thousandths = (long) (this.ValueAsDouble * 1000);
+                return new decimal(thousandths) / 1000;
             }
         }
         public override float ValueAsFloat {

@@ -46,9 +46,9 @@ namespace System.Qizx.XQuery.Dt
             int size = 1;
             while (value.Next()) {
                 if (size >= items.Length) {
-                    float[] newItems = items;
-                    items = new float[newItems.Length * 2];
-                    Array.Copy(newItems, 0, items, 0, newItems.Length);
+                    float[] oldItems = items;
+                    items = new float[oldItems.Length * 2];
+                    Array.Copy(oldItems, 0, items, 0, oldItems.Length);
                 }
                 items[size++] = value.ValueAsFloat;
             }
@@ -66,7 +66,7 @@ namespace System.Qizx.XQuery.Dt
             int nItems = (int) items[0];
             float[] floats = new float[nItems];
             for (int i = 0; i < nItems; i++)
-                floats[i] = (float) items[i + 1];
+                floats[i] = items[i + 1];
             return floats;
         }
     }

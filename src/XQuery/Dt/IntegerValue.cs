@@ -21,11 +21,11 @@ namespace System.Qizx.XQuery.Dt
         }
 
         public override double ValueAsDouble {
-            get { return (double)ValueAsInteger; }
+            get { return ValueAsInteger; }
         }
 
         public override float ValueAsFloat {
-            get { return (float)ValueAsInteger; }
+            get { return ValueAsInteger; }
         }
 
         public override string ValueAsString {
