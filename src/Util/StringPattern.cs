@@ -24,7 +24,7 @@ namespace System.Qizx.Util
         /* Tests if the string matches the pattern.
          * @return MATCH, NOMATCH or BEYOND
          */
-        public abstract int match(char[] string_Renamed);
+        public abstract int match(char[] text);
 
         //--------------Generic ------------------------------------------
         public StringPattern()
@@ -44,9 +44,9 @@ namespace System.Qizx.Util
         /** Tests if the string matches the pattern.
          * @param value  value to test
          * @return true if matches */
-        public virtual bool matches(string value_Renamed)
+        public virtual bool matches(string value)
         {
-            return matches(value_Renamed.ToCharArray());
+            return matches(value.ToCharArray());
         }
 
         /**

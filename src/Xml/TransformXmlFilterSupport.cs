@@ -10,50 +10,50 @@ namespace System.Qizx.Xml
 	{		
 		private TransformerSupport transformer;
 		private XmlSAXDocumentManager parent;
-        private BasicSource XslSource;
+        private BasicSource xslSource;
 
 		public TransformXmlFilterSupport(BasicSource source)
 		{
-			XslSource = source;
+			xslSource = source;
 			transformer = new TransformerSupport ();
 			transformer.Load(source);
 		}
 		
-		public virtual XmlSource Parse(XmlSource Source, TransformXmlFilterSupport Filter)
+		public virtual XmlSource Parse(XmlSource source, TransformXmlFilterSupport filter)
 		{
 			
-			if (Filter.getParent() is TransformXmlFilterSupport)
+			if (filter.getParent() is TransformXmlFilterSupport)
 			{
-                MemoryStream writer = new MemoryStream ();
-				GenericResult _Res = new GenericResult(writer);
-				SaxSource src = new SaxSource(Parse(Source, (TransformXmlFilterSupport) Filter.getParent()));
-				Filter.transformer.DoTransform(src, _Res);
-				writer.Position = 0;
-				return new XmlSource(writer);
+                MemoryStream output = new MemoryStream ();
+				GenericResult result = new GenericResult(output);
+				SaxSource src = new SaxSource(Parse(source, (TransformXmlFilterSupport) filter.getParent()));
+				filter.transformer.DoTransform(src, result);
+				output.Position = 0;
+				return new XmlSource(output);
 			}
 			else
 			{
-				Filter.getParent().parse(Source);
-				MemoryStream writer = new MemoryStream ();
+				filter.getParent().parse(source);
+				MemoryStream output = new MemoryStream ();
 
-				GenericResult _Res = new GenericResult(writer);
-				SaxSource src = new SaxSource(Source);
-				Filter.transformer.DoTransform(src, _Res);
+				GenericResult result = new GenericResult(output);
+				SaxSource src = new SaxSource(source);
+				filter.transformer.DoTransform(src, result);
 				
-                writer.Position = 0;
-				return  new XmlSource(writer);
+                output.Position = 0;
+				return  new XmlSource(output);
 			}
 		}
 		
 		public override void  parse(System.String filepath)
 		{
-			XmlSource _musafir = Parse(new XmlSource(filepath), this);
-			base.parse(_musafir);
+			XmlSource transformed = Parse(new XmlSource(filepath), this);
+			base.parse(transformed);
 		}
 		public override void  parse(XmlSource source)
 		{
-			XmlSource _musafir = Parse(source, this);
-			base.parse(_musafir);
+			XmlSource transformed = Parse(source, this);
+			base.parse(transformed);
 		}
 		public override void  setParent(XmlSAXDocumentManager parent)
 		{

@@ -17,9 +17,7 @@ namespace System.Qizx.Api.Util
 		
 		public virtual WordSieve copy()
 		{
-			DefaultWordSieve c = (DefaultWordSieve) Activator.CreateInstance(GetType());
-			
-			return c;
+			return (WordSieve) Activator.CreateInstance(GetType());
 		}
 	}
 }

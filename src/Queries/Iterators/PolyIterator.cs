@@ -87,13 +87,13 @@ namespace System.Qizx.Queries.Iterators
 
         static PolyIterator()
         {
-            iteratorCompar = new AnonymousClassComparator();
+            iteratorCompar = new NodeIdComparer();
         }
 
         /// <summary>
         /// Orders children by their current NodeId, ascending.
         /// </summary>
-        internal class AnonymousClassComparator : System.Collections.IComparer
+        internal class NodeIdComparer : System.Collections.IComparer
         {
             public virtual int Compare(System.Object o1, System.Object o2)
             {

@@ -52,12 +52,12 @@ namespace System.Qizx.Util.IO
 		{
 			if (blockCount >= blocks.Length)
 			{
-				sbyte[][] temp1 = blocks;
-				blocks = new sbyte[temp1.Length * 2][];
-				Array.Copy(temp1, 0, blocks, 0, temp1.Length);
-				int[] temp2 = blockSizes;
-				blockSizes = new int[temp1.Length * 2];
-				Array.Copy(temp2, 0, blockSizes, 0, temp1.Length);
+				sbyte[][] oldBlocks = blocks;
+				blocks = new sbyte[oldBlocks.Length * 2][];
+				Array.Copy(oldBlocks, 0, blocks, 0, oldBlocks.Length);
+				int[] oldSizes = blockSizes;
+				blockSizes = new int[oldBlocks.Length * 2];
+				Array.Copy(oldSizes, 0, blockSizes, 0, oldBlocks.Length);
 			}
 			blocks[blockCount] = data;
 			blockSizes[blockCount++] = size;

@@ -94,9 +94,7 @@ namespace System.Xml.Schema
 					{
 						foreach ( XmlSchemaObject item in complexContentExtension.Attributes )
 						{
-							XmlSchemaObject xobject = item as XmlSchemaObject;
-
-							XmlSchemaAttribute xattr = xobject as XmlSchemaAttribute;
+							XmlSchemaAttribute xattr = item as XmlSchemaAttribute;
 							if ( xattr != null )
 							{
 								if ( xattr.QualifiedName.Equals ( attributeName ) )
@@ -123,9 +121,7 @@ namespace System.Xml.Schema
 						{
 							foreach ( XmlSchemaObject item in complexContentRestriction.Attributes )
 							{
-								XmlSchemaObject xobject = item as XmlSchemaObject;
-
-								XmlSchemaAttribute xattr = xobject as XmlSchemaAttribute;
+								XmlSchemaAttribute xattr = item as XmlSchemaAttribute;
 								if ( xattr != null )
 								{
 									if ( xattr.QualifiedName.Equals ( attributeName ) )
@@ -135,7 +131,7 @@ namespace System.Xml.Schema
 											XmlSchemaSimpleType simpleType = XmlSchemaType.GetBuiltInSimpleType ( xattr.SchemaTypeName );
 											if ( simpleType == null )
 											{
-												simpleType = schemaSet.GlobalTypes[xattr.SchemaTypeName] as XmlSchemaSimpleType; ;
+												simpleType = schemaSet.GlobalTypes[xattr.SchemaTypeName] as XmlSchemaSimpleType;
 											}
 
 											if ( simpleType != null && simpleType.Datatype != null )
@@ -158,9 +154,7 @@ namespace System.Xml.Schema
 					{
 						foreach ( XmlSchemaObject item in simpleContentExtension.Attributes )
 						{
-							XmlSchemaObject xobject = item as XmlSchemaObject;
-
-							XmlSchemaAttribute xattr = xobject as XmlSchemaAttribute;
+							XmlSchemaAttribute xattr = item as XmlSchemaAttribute;
 							if ( xattr != null )
 							{
 								if ( xattr.QualifiedName.Equals ( attributeName ) )
@@ -170,7 +164,7 @@ namespace System.Xml.Schema
 										XmlSchemaSimpleType simpleType = XmlSchemaType.GetBuiltInSimpleType ( xattr.SchemaTypeName );
 										if ( simpleType == null )
 										{
-											simpleType = schemaSet.GlobalTypes[xattr.SchemaTypeName] as XmlSchemaSimpleType; ;
+											simpleType = schemaSet.GlobalTypes[xattr.SchemaTypeName] as XmlSchemaSimpleType;
 										}
 
 										if ( simpleType != null && simpleType.Datatype != null )
@@ -194,7 +188,7 @@ namespace System.Xml.Schema
 							XmlSchemaSimpleType simpleType = XmlSchemaType.GetBuiltInSimpleType ( xattr.SchemaTypeName );
 							if ( simpleType == null )
 							{
-								simpleType = schemaSet.GlobalTypes[xattr.SchemaTypeName] as XmlSchemaSimpleType; ;
+								simpleType = schemaSet.GlobalTypes[xattr.SchemaTypeName] as XmlSchemaSimpleType;
 							}
 
 							if ( simpleType != null && simpleType.Datatype != null )
@@ -229,7 +223,7 @@ namespace System.Xml.Schema
 							XmlSchemaSimpleType simpleType = XmlSchemaType.GetBuiltInSimpleType ( xattr.SchemaTypeName );
 							if ( simpleType == null )
 							{
-								simpleType = schemaSet.GlobalTypes[xattr.SchemaTypeName] as XmlSchemaSimpleType; ;
+								simpleType = schemaSet.GlobalTypes[xattr.SchemaTypeName] as XmlSchemaSimpleType;
 							}
 							if ( simpleType.Datatype != null )
 							{
@@ -266,7 +260,7 @@ namespace System.Xml.Schema
 				ICollection schemas = schemaSet.Schemas( attribute.NamespaceURI );
 				foreach (XmlSchema schema in schemas)
 				{
-					XmlSchemaAttribute xattr = schema.Attributes[(XmlQualifiedName)( attribute.NodeName )] as XmlSchemaAttribute;
+					XmlSchemaAttribute xattr = schema.Attributes[attribute.NodeName] as XmlSchemaAttribute;
 
 					if ( xattr != null )
 					{
@@ -275,7 +269,7 @@ namespace System.Xml.Schema
 							XmlSchemaSimpleType simpleType = XmlSchemaType.GetBuiltInSimpleType ( xattr.SchemaTypeName );
 							if ( simpleType == null )
 							{
-								simpleType = schemaSet.GlobalTypes[xattr.SchemaTypeName] as XmlSchemaSimpleType; ;
+								simpleType = schemaSet.GlobalTypes[xattr.SchemaTypeName] as XmlSchemaSimpleType;
 							}
 
 							if ( simpleType.Datatype != null )
@@ -294,7 +288,7 @@ namespace System.Xml.Schema
 				{
 					if ( schemaElement.ElementSchemaType != null )
 					{
-						return GetAttributeDataType ( schemaSet, schemaElement.ElementSchemaType, ( XmlQualifiedName ) attribute.NodeName );
+						return GetAttributeDataType ( schemaSet, schemaElement.ElementSchemaType, attribute.NodeName );
 					}
 				}
 			}
@@ -313,7 +307,7 @@ namespace System.Xml.Schema
 					XmlSchemaSimpleType simpleType = XmlSchemaType.GetBuiltInSimpleType ( schemaAttribute.SchemaTypeName );
 					if ( simpleType == null )
 					{
-						simpleType = schemaSet.GlobalTypes[schemaAttribute.SchemaTypeName] as XmlSchemaSimpleType; ;
+						simpleType = schemaSet.GlobalTypes[schemaAttribute.SchemaTypeName] as XmlSchemaSimpleType;
 					}
 					if ( simpleType.Datatype != null )
 					{
@@ -345,7 +339,7 @@ namespace System.Xml.Schema
 							XmlSchemaSimpleType simpleType = XmlSchemaType.GetBuiltInSimpleType(xattr.SchemaTypeName);
 							if ( simpleType == null )
 							{
-								simpleType = schemaSet.GlobalTypes[xattr.SchemaTypeName] as XmlSchemaSimpleType;;
+								simpleType = schemaSet.GlobalTypes[xattr.SchemaTypeName] as XmlSchemaSimpleType;
 							}
 							if ( simpleType.Datatype != null )
 							{
@@ -379,7 +373,7 @@ namespace System.Xml.Schema
 			ICollection schemas = schemaSet.Schemas( element.NamespaceURI );
 			foreach (XmlSchema schema in schemas)
 			{
-				XmlSchemaObject xobject = schema.Elements[(XmlQualifiedName)( element.NodeName )];
+				XmlSchemaObject xobject = schema.Elements[element.NodeName];
 				if ( xobject != null )
 				{
 					return xobject as XmlSchemaElement;
@@ -455,13 +449,13 @@ namespace System.Xml.Schema
 			ICollection schemas = schemaSet.Schemas(parent.NamespaceURI);
 			foreach (XmlSchema schema in schemas)
 			{
-				XmlSchemaObject xobject = schema.Elements[(XmlQualifiedName)( parent.NodeName )];
+				XmlSchemaObject xobject = schema.Elements[parent.NodeName];
 				if ( xobject != null )
 				{
 					XmlSchemaElement schemaElement = xobject as XmlSchemaElement;
 					if ( schemaElement != null )
 					{
-						return GetSchemaElement( schemaSet, ( XmlSchemaElement ) schemaElement, nodeAxis );
+						return GetSchemaElement( schemaSet, schemaElement, nodeAxis );
 					}
 					return null;
 				}
@@ -578,9 +572,6 @@ namespace System.Xml.Schema
 			if ( nodeAxis.Count == 0 )
 				return null;
 
-			Node node = nodeAxis.Peek();
-			QName nodeName = node.NodeName;
-
 			XmlSchemaComplexContent content = parent.ContentModel as XmlSchemaComplexContent;
 			if ( content != null )
 			{
@@ -624,9 +615,6 @@ namespace System.Xml.Schema
 		{
 			if ( nodeAxis.Count == 0 )
 				return null;
-
-			XmlNode node = nodeAxis.Peek();
-			XmlQualifiedName nodeName = new XmlQualifiedName ( node.LocalName, node.NamespaceURI );
 
 			XmlSchemaComplexContent content = parent.ContentModel as XmlSchemaComplexContent;
 			if ( content != null )
@@ -688,10 +676,10 @@ namespace System.Xml.Schema
 				ICollection schemas = schemaSet.Schemas( groupRef.RefName.Namespace );
 				foreach ( XmlSchema schema in schemas )
 				{
-					XmlSchemaGroup swg = schema.Groups[groupRef.RefName] as XmlSchemaGroup;
-					if ( swg != null )
+					XmlSchemaGroup schemaGroup = schema.Groups[groupRef.RefName] as XmlSchemaGroup;
+					if ( schemaGroup != null )
 					{
-						XmlSchemaElement se = GetSchemaElement ( schemaSet, swg.Particle, nodeAxis );
+						XmlSchemaElement se = GetSchemaElement ( schemaSet, schemaGroup.Particle, nodeAxis );
 						if ( se != null )
 							return se;
 					}
@@ -743,10 +731,10 @@ namespace System.Xml.Schema
 				ICollection schemas = schemaSet.Schemas(groupRef.RefName.Namespace);
 				foreach (XmlSchema schema in schemas)
 				{
-					XmlSchemaGroup swg = schema.Groups[groupRef.RefName] as XmlSchemaGroup;
-					if ( swg != null )
+					XmlSchemaGroup schemaGroup = schema.Groups[groupRef.RefName] as XmlSchemaGroup;
+					if ( schemaGroup != null )
 					{
-						XmlSchemaElement se = GetSchemaElement ( schemaSet, swg.Particle, nodeAxis );
+						XmlSchemaElement se = GetSchemaElement ( schemaSet, schemaGroup.Particle, nodeAxis );
 						if ( se != null )
 							return se;
 					}
@@ -805,10 +793,10 @@ namespace System.Xml.Schema
 							ICollection schemas = schemaSet.Schemas(groupRef.RefName.Namespace);
 							foreach (XmlSchema schema in schemas)
 							{
-								XmlSchemaGroup swg = schema.Groups[groupRef.RefName] as XmlSchemaGroup;
-								if ( swg != null )
+								XmlSchemaGroup schemaGroup = schema.Groups[groupRef.RefName] as XmlSchemaGroup;
+								if ( schemaGroup != null )
 								{
-									XmlSchemaElement ele2 = GetSchemaElement ( schemaSet, swg.Particle, nodeAxis );
+									XmlSchemaElement ele2 = GetSchemaElement ( schemaSet, schemaGroup.Particle, nodeAxis );
 									if ( ele2 != null )
 										return ele2;
 								}
