@@ -20,7 +20,7 @@ namespace SystemQizx.Tests
         static List<long> Ints(XQValue v) { var l = new List<long>(); while (v.Next()) l.Add(v.Item.ValueAsInteger); return l; }
         static BasicNode Root(string xml) { return ((BasicNode) F.CreateItem(Src(xml))).GetFirstChild(); }
 
-        [Fact] // E1
+        [Fact]
         public void FactoryMakesItemsNamesAndTypes()
         {
             Assert.True(I(F.CreateItem(true)).ValueAsBoolean);
@@ -43,7 +43,7 @@ namespace SystemQizx.Tests
             Assert.Null(F.GetType("xs:nothing"));
         }
 
-        [Fact] // E1
+        [Fact]
         public void FactoryParsesSourceAndRebuildsFromPullStream()
         {
             Node doc = (Node) F.CreateItem(Src("<p:r xmlns:p='urn:p' p:a='1'><c>x</c><!--k--><?t v?><c>y</c></p:r>"));
@@ -60,7 +60,7 @@ namespace SystemQizx.Tests
             Assert.Equal(r.OuterXml, ((BasicNode) d2).GetFirstChild().OuterXml);
         }
 
-        [Fact] // E1
+        [Fact]
         public void FactoryBuildsAndCopiesSequences()
         {
             var seq = (ResultSequence) F.CreateSequence(new object[] { 1, "2", null, 3L }, XQType.INTEGER.star);
@@ -86,7 +86,7 @@ namespace SystemQizx.Tests
         }
         class ForeignSequence : ItemSequence { }
 
-        [Fact] // E2
+        [Fact]
         public void SequenceTypeStringForms()
         {
             var ctx = new BasicStaticContext();
@@ -100,7 +100,7 @@ namespace SystemQizx.Tests
             Assert.Equal("xsd:short+", new SequenceType(XQType.SHORT, 3).toString(ctx));
         }
 
-        [Fact] // E2
+        [Fact]
         public void SequenceTypeAcceptsAndConverts()
         {
             var plus = new SequenceType(XQType.INTEGER, 3);
@@ -138,7 +138,7 @@ namespace SystemQizx.Tests
             return f;
         }
 
-        [Fact] // E3
+        [Fact]
         public void OneFilterTransformsFileOnce()
         {
             string file = Path.GetTempFileName();
@@ -151,7 +151,7 @@ namespace SystemQizx.Tests
             Assert.Equal(new[] { "<a><r /></a>" }, got);
         }
 
-        [Fact] // E3
+        [Fact]
         public void ChainedFiltersTransformInOrderOnce()
         {
             var got = new List<string>();

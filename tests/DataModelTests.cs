@@ -62,7 +62,7 @@ namespace SystemQizx.Tests
         static XdmElement E(XdmDocument d, string name) { return d.CreateElement("", name, ""); }
 
         [Fact]
-        public void C1_TreeEditing()
+        public void TreeEditing()
         {
             XdmDocument d = Doc("<r><a/>t<?p x?></r>");
             XdmElement r = (XdmElement) d.FirstChild, a = F(d, "a");
@@ -94,7 +94,7 @@ namespace SystemQizx.Tests
         }
 
         [Fact]
-        public void C1_ReplaceChild_FirstMiddleLastAndOnly()
+        public void ReplaceChildFirstMiddleLastAndOnly()
         {
             XdmDocument d = Doc("<r>t<b/><?p x?></r>");
             XdmElement r = (XdmElement) d.FirstChild;
@@ -115,7 +115,7 @@ namespace SystemQizx.Tests
         }
 
         [Fact]
-        public void C2_AttributesAndNamespaces()
+        public void AttributesAndNamespaces()
         {
             XdmDocument d = Doc("<r xmlns:p='urn:p'><e a='1' xsi:nil='true' xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance'>t</e></r>");
             XdmElement e = F(d, "e");
@@ -144,7 +144,7 @@ namespace SystemQizx.Tests
         }
 
         [Fact]
-        public void C3_Serialization()
+        public void Serialization()
         {
             XdmDocument d = Doc("<r xmlns:p='urn:p'><p:e a='x&amp;y'>t&lt;<!--c--><?pi data?></p:e><f/></r>");
             XdmElement r = (XdmElement) d.FirstChild, e = (XdmElement) r.FirstChild;
@@ -167,7 +167,7 @@ namespace SystemQizx.Tests
         }
 
         [Fact]
-        public void C4_Values()
+        public void NodeValues()
         {
             XdmDocument d = Doc("<r xml:base='http://x.org/d/'><n>4<!--9--><i>2</i><?p 7?></n><m>2.5</m><b>true</b>"
                 + "<dt> 2024-01-02 </dt><s xml:base='sub/'/></r>", "http://x.org/doc.xml");
@@ -191,7 +191,7 @@ namespace SystemQizx.Tests
         }
 
         [Fact]
-        public void C5_SchemaTyping()
+        public void SchemaTyping()
         {
             XdmDocument d = OrderDoc();
             XdmElement order = (XdmElement) d.FirstChild, qty = F(d, "qty");
@@ -230,7 +230,7 @@ namespace SystemQizx.Tests
         }
 
         [Fact]
-        public void C5_SchemaLookupsForXmlAndXdmNodes()
+        public void SchemaLookupsForXmlAndXdmNodes()
         {
             XdmDocument d = OrderDoc();
             XmlSchemaSet ss = d.Schemas;
@@ -264,7 +264,7 @@ namespace SystemQizx.Tests
         }
 
         [Fact]
-        public void C6_Comparison()
+        public void CompareNodes()
         {
             XdmDocument d = Doc("<r><a x='1' y='2'>t<!--c--><b/></a><a y='2' x='1'>t<b/><?p q?></a><a x='1' y='3'>t<b/></a><c>t<!--c--></c></r>");
             XdmElement a1 = F(d, "a"), a2 = F(d, "a", 1), a3 = F(d, "a", 2), c = F(d, "c");
@@ -292,7 +292,7 @@ namespace SystemQizx.Tests
         }
 
         [Fact]
-        public void C7_Navigation()
+        public void Navigation()
         {
             XdmDocument d = Doc("<r><a k='v' l='w'><a1/>x</a><b/>y<c><c1/></c></r>");
             XdmElement r = (XdmElement) d.FirstChild, a = F(d, "a"), b = F(d, "b"), c1 = F(d, "c1");
@@ -333,7 +333,7 @@ namespace SystemQizx.Tests
         }
 
         [Fact]
-        public void A10_IdRegistry()
+        public void IdRegistry()
         {
             XdmDocument d = Doc("<r><e xml:id='b'/><e xml:id=' a '/></r>");
             XdmElement r = (XdmElement) d.FirstChild;

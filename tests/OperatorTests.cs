@@ -45,7 +45,7 @@ namespace SystemQizx.Tests
         }
 
         [Fact]
-        public void B1_MulChoosesEvaluatorAndMultiplies()
+        public void MulChoosesEvaluatorAndMultiplies()
         {
             Assert.IsType<MulOp.ExecInt>(Checked(new MulOp(Lit.Int(6), Lit.Int(7))));
             Assert.IsType<MulOp.ExecDouble>(Checked(new MulOp(Dbl(1.5), Lit.Int(2))));
@@ -71,7 +71,7 @@ namespace SystemQizx.Tests
         }
 
         [Fact]
-        public void B1_MulErrors()
+        public void MulErrors()
         {
             Assert.Equal("FOAR0002", Eval.Code(() => Eval.Expr(new MulOp(Lit.Int(long.MaxValue), Lit.Int(2)))));
             Assert.Equal("FOAR0002", Eval.Code(() => Eval.Expr(new MulOp(Lit.Seq(XQType.ITEM, new SingleInteger(long.MaxValue)), Lit.Int(2)))));
@@ -90,7 +90,7 @@ namespace SystemQizx.Tests
         static bool True(XQValue v) { Assert.True(v.Next()); return v.Item.ValueAsBoolean; }
 
         [Fact]
-        public void B2_ValueComparisons()
+        public void ValueComparisons()
         {
             Assert.True(True(Cmp((a, b) => new ValueGeOp(a, b), Lit.Int(3), Lit.Int(2), typeof(ValueComparison.ExecInt))));
             Assert.True(True(Cmp((a, b) => new ValueLeOp(a, b), Lit.Int(2), Lit.Int(2), typeof(ValueComparison.ExecInt))));
@@ -112,7 +112,7 @@ namespace SystemQizx.Tests
         }
 
         [Fact]
-        public void B3_IntersectKeepsCommonNodesInOrder()
+        public void IntersectKeepsCommonNodesInOrder()
         {
             BasicNode r = Doc("<r><a/><b/><c/><d/></r>").GetFirstChild();
             List<BasicNode> all = Nodes(r.GetChildren(null));
@@ -123,7 +123,7 @@ namespace SystemQizx.Tests
         }
 
         [Fact]
-        public void B4_BeforeComparesDocumentOrder()
+        public void BeforeComparesDocumentOrder()
         {
             BasicNode r = Doc("<r><a/><b/></r>").GetFirstChild();
             List<BasicNode> ab = Nodes(r.GetChildren(null));
@@ -141,7 +141,7 @@ namespace SystemQizx.Tests
         }
 
         [Fact]
-        public void B5_TryCatch()
+        public void TryCatch()
         {
             var ctx = new Ctx();
             XQValue v = Checked(new TryCatchExpr(Overflow(), IQName.GetQName("err"), Lit.Str("caught"))).eval(null, ctx);
@@ -165,7 +165,7 @@ namespace SystemQizx.Tests
         }
 
         [Fact]
-        public void B6_ReplaceNodeAndValue()
+        public void ReplaceNodeAndValue()
         {
             XdmDocument d = Doc("<r><a>x</a><b>y<i/></b><c/></r>");
             BasicNode r = d.GetFirstChild();
@@ -185,7 +185,7 @@ namespace SystemQizx.Tests
         }
 
         [Fact]
-        public void B7_DocumentConstructor()
+        public void DocumentConstructorBuildsDocument()
         {
             Expression e = Checked(new DocumentConstructor(new TextLiteral("hello")));
             XQItem i = One(e);
@@ -198,7 +198,7 @@ namespace SystemQizx.Tests
         }
 
         [Fact]
-        public void B8_DoubleLiteral()
+        public void DoubleLiteralIsConstantDouble()
         {
             var e = new DoubleLiteral(1.5);
             Assert.True(e.Constant);
@@ -208,7 +208,7 @@ namespace SystemQizx.Tests
         }
 
         [Fact]
-        public void B9_AxisSteps()
+        public void AxisSteps()
         {
             BasicNode r = Doc("<r><a><x><a/></x></a>t<b/><a/></r>").GetFirstChild();
             List<BasicNode> kids = Nodes(r.GetChildren(null));
@@ -228,7 +228,7 @@ namespace SystemQizx.Tests
         }
 
         [Fact]
-        public void B10_DumpPrintsTree()
+        public void DumpPrintsTree()
         {
             var d = new ExprDisplay();
             Checked(new TryCatchExpr(new ValueGeOp(Lit.Int(3), Lit.Int(2)), IQName.GetQName("err"),

@@ -41,7 +41,7 @@ namespace SystemQizx.Tests
 
         class MySieve : DefaultWordSieve { }
 
-        [Fact] // F1
+        [Fact]
         public void TaskProgressReportsGlobalDoneUpTheChain()
         {
             var h = new Recorder();
@@ -60,7 +60,7 @@ namespace SystemQizx.Tests
             Assert.Equal(1.0, root.done);
         }
 
-        [Fact] // F2
+        [Fact]
         public void CoreByteInputReadsBlocksBackInOrder()
         {
             var o = new CoreByteOutput(4);
@@ -81,7 +81,7 @@ namespace SystemQizx.Tests
             Assert.Equal(-1, s.read());
         }
 
-        [Fact] // F3
+        [Fact]
         public void StringPatternSubclassMatches()
         {
             var p = new PrefixPattern("ab*");
@@ -95,7 +95,7 @@ namespace SystemQizx.Tests
             Assert.Equal("PrefixPattern(ab)", p.ToString());
         }
 
-        [Fact] // F4
+        [Fact]
         public void CharsetFindsKnownEncodingsElseUtf8()
         {
             Assert.Equal("iso-8859-1", Charset.forName("ISO-8859-1").WebName);
@@ -104,7 +104,7 @@ namespace SystemQizx.Tests
             Assert.Same(Encoding.UTF8, Charset.forName("no-such-charset"));
         }
 
-        [Fact] // F5
+        [Fact]
         public void TypeExtensionsFindAttributes()
         {
             Assert.Equal("base", typeof(Marked).GetCustomAttribute<MarkAttribute>(false).V);
@@ -115,14 +115,14 @@ namespace SystemQizx.Tests
             Assert.Empty(typeof(MySieve).GetCustomAttributes<MarkAttribute>(true));
         }
 
-        [Fact] // F6
+        [Fact]
         public void LogLevelsShowTheirNames()
         {
             Assert.Equal("FATAL ERROR WARNING INFO DEBUG INHERITED", string.Join(" ", new object[] {
                 Log_Fields.FATAL, Log_Fields.ERROR, Log_Fields.WARNING, Log_Fields.INFO, Log_Fields.DEBUG, Log_Fields.INHERITED }));
         }
 
-        [Fact] // F7
+        [Fact]
         public void WordSieveCopyKeepsClass()
         {
             var s = new MySieve();
@@ -132,7 +132,7 @@ namespace SystemQizx.Tests
             Assert.IsType<DefaultWordSieve>(new DefaultWordSieve().copy());
         }
 
-        [Fact] // F8
+        [Fact]
         public void FloatArraySequenceIteratesIndexesAndExpands()
         {
             var seq = new FloatArraySequence(new float[] { 1.5f, 2f, 3f, 99f }, 3);
@@ -152,7 +152,7 @@ namespace SystemQizx.Tests
             Assert.Equal(many, FloatArraySequence.expandFloats(new FloatArraySequence(many, 11)));
         }
 
-        [Fact] // F9
+        [Fact]
         public void IntegerValueConvertsAndCompares()
         {
             var ctx = new EvalContext(0);
@@ -175,7 +175,7 @@ namespace SystemQizx.Tests
             Assert.Equal(BaseValue.INCOMPARABLE, five.CompareTo(new SingleString("5"), ctx, 0));
         }
 
-        [Fact] // F9
+        [Fact]
         public void DurationValueConvertsAndCompares()
         {
             var ctx = new EvalContext(0);
@@ -201,7 +201,7 @@ namespace SystemQizx.Tests
             Assert.Equal(0, ym.CompareTo(new SingleString("P1Y6M", XQType.UNTYPED_ATOMIC), ctx, 0));
         }
 
-        [Fact] // F9
+        [Fact]
         public void IDTypeCastsAndCompares()
         {
             var id = new IDType();
