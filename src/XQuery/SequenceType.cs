@@ -96,7 +96,7 @@ namespace System.Qizx.XQuery
         /// </returns>
         /// <example>Example: "book*" denotes a sequence of book elements.</example>
         /// <remarks>Caution: known namespaces are represented with an unusual prefix (_ns<i>N</i>).
-        /// Use ToString(BasicStaticContext ctx) tho obtain the usual representation.</remarks>
+        /// Use ToString(BasicStaticContext ctx) to obtain the usual representation.</remarks>
         /// <seealso cref="toString(BasicStaticContext)"/>
         public override string ToString()
         {

@@ -309,7 +309,7 @@ namespace System.Qizx.Xdm
         /// <summary>
         /// Exports the node as a "stream of events" -> start tags, etc.
         /// the returned stream is a pure XML stream and neither refers to nor belongs to
-        /// the node from wich it was created
+        /// the node from which it was created
         /// </summary>
         /// <returns>an XML stream of events</returns>
 		public abstract Qizx.Api.XMLPullStream ExportNode();

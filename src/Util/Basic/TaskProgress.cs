@@ -37,7 +37,7 @@ namespace System.Qizx.Util.Basic
 			this.share = share;
 		}
 		
-		/// <summary>  Computes "everting" done taking into account all this task's hierarchy,
+		/// <summary>  Computes "everything" done taking into account all this task's hierarchy,
 		/// and updates the warned progress handler
 		/// </summary>
 		/// <param name="done">done for this task, within 0..1

@@ -57,9 +57,9 @@ namespace System.Qizx.XQuery.Op
 
 		public static int of(double d1, double d2, bool emptyGreatest)
 		{
-			if (! (d1 == d1))
+			if (double.IsNaN(d1))
 				return emptyGreatest?GT:LT;
-			else if (! (d2 == d2))
+			else if (double.IsNaN(d2))
 				return emptyGreatest?LT:GT;
 			else
 				return of(d1, d2);
@@ -73,7 +73,7 @@ namespace System.Qizx.XQuery.Op
 			{
 				get
 				{
-					return test == ValueEqOp.TEST; //$NON-NLS-1$
+					return test == ValueEqOp.TEST;
 				}
 			}
 		}
@@ -171,7 +171,7 @@ namespace System.Qizx.XQuery.Op
 				context.at(this);
 				// special case of NaN: no decimal representation
 				if (double.IsNaN(d1) || double.IsNaN(d2))
-					return test == ValueNeOp.TEST; //$NON-NLS-1$
+					return test == ValueNeOp.TEST;
 				return test.make(BaseValue.compare(d1, d2));
 			}
 		}
@@ -195,14 +195,13 @@ namespace System.Qizx.XQuery.Op
 					throw Impl.EmptyException.instance();
 				context.at(this);
 				int mode = XQItemCompareType.COMPAR_VALUE;
-				if (test != ValueEqOp.TEST && test != ValueNeOp.TEST) //$NON-NLS-1$
+				if (test != ValueEqOp.TEST && test != ValueNeOp.TEST)
 					mode += XQItemCompareType.COMPAR_ORDER;
 				int diff = op1.CompareTo(op2, context, mode);
 				if (System.Math.Abs(diff) == ERROR)
 				{
 					context.error(ERRC_BADTYPE, this, "values are not comparable (" + 
-						//$NON-NLS-1$
-						op1.ValueType + " and " + op2.ValueType + ")"); //$NON-NLS-1$ //$NON-NLS-2$
+						op1.ValueType + " and " + op2.ValueType + ")");
 				}
 				return test.make(diff);
 			}

@@ -493,7 +493,7 @@ namespace System.Xml.Schema
 			if ( nodeAxis.Count == 0 )
 				return parent;
 
-			// Serach in SchemaType
+			// Search in SchemaType
 			XmlSchemaComplexType complexType = parent.SchemaType as XmlSchemaComplexType;
 			if ( complexType != null )
 			{
@@ -539,7 +539,7 @@ namespace System.Xml.Schema
 			if ( nodeAxis.Count == 0 )
 				return parent;
 
-			// Serach in SchemaType
+			// Search in SchemaType
 			XmlSchemaComplexType complexType = parent.SchemaType as XmlSchemaComplexType;
 			if ( complexType != null )
 			{
